@@ -1,0 +1,48 @@
+using System;
+using System.Windows;
+using UserRun;
+using StringTables;
+
+namespace AppLauncher
+{
+    internal static class Bootstrapper
+    {
+        internal static void Main(string[] args)
+        {
+            App app = new App();
+            // Clears any dictionaries App may have set up so the theme dictionaries below are the
+            // only merged set and none are merged twice.
+            app.Resources.MergedDictionaries.Clear();
+            string[] resourceDictionaries = new string[]
+            {
+                StringLookup.Ga85VHgjMN(604),
+                StringLookup.Ga85VHgjMN(770),
+                StringLookup.Ga85VHgjMN(944),
+                StringLookup.Ga85VHgjMN(1138),
+                StringLookup.Ga85VHgjMN(1330),
+                StringLookup.Ga85VHgjMN(1484),
+                StringLookup.Ga85VHgjMN(1638),
+                StringLookup.Ga85VHgjMN(1818),
+                StringLookup.Ga85VHgjMN(1986)
+            };
+            foreach (string text in resourceDictionaries)
+            {
+                // Merge order matters: for a duplicate key, a later dictionary takes precedence
+                // over an earlier one.
+                app.Resources.MergedDictionaries.Add(new ResourceDictionary
+                {
+                    Source = new Uri(text, UriKind.Absolute)
+                });
+            }
+            // With no arguments the window gets an empty string, never null.
+            string startArgument = string.Empty;
+            if (args != null && args.Length != 0)
+            {
+                startArgument = args[0];
+            }
+            MainWindow mainWindow = new MainWindow(startArgument);
+            // Run blocks until the application shuts down.
+            app.Run(mainWindow);
+        }
+    }
+}
