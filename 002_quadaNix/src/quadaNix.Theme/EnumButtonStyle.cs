@@ -1,0 +1,11 @@
+namespace quadaNix.Theme
+{
+    /// <summary>
+    /// The buttons a PopupWindow offers.
+    /// </summary>
+    public enum EnumButtonStyle
+    {
+        OK,
+        YESORNO
+    }
+}
