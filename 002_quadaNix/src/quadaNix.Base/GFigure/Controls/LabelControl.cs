@@ -1,0 +1,18 @@
+using System.Windows.Data;
+
+namespace quadaNix.GFigure.Controls
+{
+    /// <summary>
+    /// 标签控件: a page control with a caption (buttons and check buttons derive from it).
+    /// </summary>
+    public class LabelControl : ModuleControlBase
+    {
+        /// <summary>
+        /// 关联切换页: the control belongs to the skip page; it shows and hides with it.
+        /// </summary>
+        public void InitSerialInfo(ControlBase skipPage)
+        {
+            SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = skipPage });
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System.Windows;
+using quadaNix.GFigure.Controls;
+using quadaNix.GFigure.Models.DSP;
+
+namespace quadaNix.GFigure
+{
+    /// <summary>
+    /// 控件容器: puts a control that is not a ControlBase (Content) on a page. The container is 2
+    /// larger than its content each way; its place, size and z-order are written through to a
+    /// content that is an IUserBase, since the project file saves the content.
+    /// </summary>
+    public class UsCtrlContainer : ControlBase
+    {
+        public UsCtrlContainer()
+        {
+            Padding = new Thickness(1);
+            HorizontalContentAlignment = HorizontalAlignment.Stretch;
+            VerticalContentAlignment = VerticalAlignment.Stretch;
+        }
+
+        /// <summary>
+        /// 内容类型
+        /// </summary>
+        public Enum_UsType UsType { get; set; }
+
+        /// <summary>
+        /// 组件ID of a DSP content.
+        /// </summary>
+        public string ModuleID { get; set; }
+
+        public string IPAddr { get; set; }
+
+        public Enum_DSPModuleType DSPModuleType { get; set; }
+
+        /// <summary>
+        /// Only the container is copied; the caller puts the new content in.
+        /// </summary>
+        public override object Clone(Drawing drawing)
+        {
+            UsCtrlContainer copy = new UsCtrlContainer();
+            copy.UsType = UsType;
+            copy.ModuleID = ModuleID;
+            copy.IPAddr = IPAddr;
+            copy.DSPModuleType = DSPModuleType;
+            copy.Alias = Alias;
+            copy.SkipPageID = SkipPageID;
+            copy.MoveTo(Pt_X, Pt_Y);
+            copy.MWidth = MWidth;
+            copy.MHeight = MHeight;
+            copy.ZIndex = ZIndex;
+            copy.Drawing = drawing;
+            return copy;
+        }
+
+        protected override void OnPlacementChanged()
+        {
+            IUserBase content = Content as IUserBase;
+            if (content != null)
+            {
+                content.Pt_X = Pt_X;
+                content.Pt_Y = Pt_Y;
+                content.MWidth = MWidth - 2;
+                content.MHeight = MHeight - 2;
+                content.ZIndex = ZIndex;
+            }
+        }
+    }
+}
