@@ -5,10 +5,6 @@ namespace quadaNix.GFigure
     /// </summary>
     public interface IFigure
     {
-        double Pt_X { get; }
-
-        double Pt_Y { get; }
-
         bool Selected { get; set; }
     }
 }
