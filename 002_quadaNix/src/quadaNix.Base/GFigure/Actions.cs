@@ -25,17 +25,6 @@ namespace quadaNix.GFigure
         }
 
         /// <summary>
-        /// Takes the figures off the drawing; undo puts them back, unselected.
-        /// </summary>
-        internal static void RemoveMany(Drawing drawing, List<IFigure> figures)
-        {
-            List<IFigure> removed = figures.ToList();
-            drawing.ActionManager.RecordAction(new CallAction(
-                () => removed.ForEach(drawing.RemoveFigure),
-                () => removed.ForEach(drawing.AddFigure)));
-        }
-
-        /// <summary>
         /// Moves each figure by its own offset (same order as the figures).
         /// </summary>
         public static void MoveMany(Drawing drawing, List<ControlBase> figures, List<Point> offsets)

@@ -23,7 +23,6 @@ namespace quadaNix.GFigure
         private static readonly Pen GridPen = CreateGridPen();
         private readonly Enum_ComponentType componentType;
         private Visibility gridVisible = Visibility.Hidden;
-        private double scale = 1;
 
         internal DrawingControl(Enum_ComponentType componentType)
         {
@@ -111,18 +110,9 @@ namespace quadaNix.GFigure
         }
 
         /// <summary>
-        /// 缩放比例 the page is shown at.
+        /// 缩放比例 the page is shown at; the page is not zoomed.
         /// </summary>
-        public double Scale
-        {
-            get { return scale; }
-            internal set
-            {
-                scale = value;
-                LayoutTransform = new ScaleTransform(value, value);
-                PageChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
+        public double Scale { get; } = 1;
 
         /// <summary>
         /// The mouse position on the page.

@@ -197,16 +197,6 @@ namespace quadaNix.GFigure
                 }
                 e.Handled = true;
             }
-            else if (e.Key == Key.Delete)
-            {
-                List<IFigure> selected = Drawing.GetSelectedFigures().ToList();
-                if (selected.Count > 0)
-                {
-                    Actions.RemoveMany(Drawing, selected);
-                    Drawing.RaiseSelectionChanged(new List<IFigure>());
-                }
-                e.Handled = true;
-            }
         }
 
         /// <summary>
