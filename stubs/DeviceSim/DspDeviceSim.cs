@@ -454,7 +454,7 @@ namespace DeviceSim
         /// gain; crosspoints add their gain to a routed input; outputs sum their crosspoints'
         /// power and add their gain. Muted or unrouted points are at FLOOR.
         /// </summary>
-        public short[] Levels()
+        private short[] Levels()
         {
             double t = (DateTime.Now - start).TotalSeconds;
             List<short> levels = new List<short>();

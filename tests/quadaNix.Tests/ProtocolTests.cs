@@ -126,17 +126,30 @@ namespace quadaNix.Tests
         }
 
         [Fact]
-        public void LoginGoesThroughTheCardFacingTheDevice()
+        public void LoginGoesThroughTheCardFacingTheDeviceAndARefreshKeepsTheLevels()
         {
             dsp = new DspDeviceSim(Local, "Hall", 16, 12, false);
-            var logins = Collect(h => Join().DevLoginRes += h);
-            new NICSelectHelper().StartSelect(Local, selected =>
+            MsgManager manager = Join();
+            var logins = Collect(h => manager.DevLoginRes += h);
+            var packets = Collect(h => manager.LevelReported += h);
+            // As the panel's KnowDeviceSearch, on the first and on every later refresh.
+            Action login = () => new NICSelectHelper().StartSelect(Local, selected =>
             {
                 Assert.Equal(Local, selected.Address);
                 UDPCollection.DicUDPHelper[Local].UdpSetLocalIP(selected.Address);
                 CmdManager.LoginDev(Local);
             });
+            login();
             Assert.Equal(Local, Next(logins).IP);
+            CmdManager.StartLevelNotify(Local, string.Empty);
+            Next(packets);
+            login();
+            Next(logins);
+            NetEventArgs e;
+            while (packets.TryTake(out e))
+            {
+            }
+            Next(packets);
         }
 
         [Fact]

@@ -20,11 +20,15 @@ namespace quadaNix.Protocol
         }
 
         /// <summary>
-        /// Moves the socket to the given local address (the network card facing the device).
+        /// Moves the socket to the given local address (the network card facing the device). On
+        /// the address it already has it stays, so the device keeps reaching it at its port.
         /// </summary>
         public void UdpSetLocalIP(IPAddress localIP)
         {
-            Bind(localIP);
+            if (!localIP.Equals(((IPEndPoint)udp.Client.LocalEndPoint).Address))
+            {
+                Bind(localIP);
+            }
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using quadaNix.Theme.Resources;
+
 namespace quadaNix.Config.Models
 {
     /// <summary>
@@ -9,6 +11,11 @@ namespace quadaNix.Config.Models
         /// 图标.
         /// </summary>
         public PackageLogo logo;
+
+        /// <summary>
+        /// 默认语言.
+        /// </summary>
+        public Enum_Language defaultLanguage;
     }
 
     /// <summary>
