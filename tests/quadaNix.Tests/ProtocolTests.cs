@@ -20,8 +20,10 @@ namespace quadaNix.Tests
 {
     /// <summary>
     /// The device protocol against the device stand-in on 127.0.0.1, joined as the programs join
-    /// it: a UDP entry and a MsgManager per device, started on a dispatcher thread.
+    /// it: a UDP entry and a MsgManager per device, started on a dispatcher thread. Tests that
+    /// host the stand-in share its ports, so they run in the one "Device" collection.
     /// </summary>
+    [Collection("Device")]
     public class ProtocolTests : IDisposable
     {
         static readonly IPAddress Local = IPAddress.Loopback;
