@@ -137,6 +137,15 @@ namespace quadaNix.GFigure.Controls
         }
 
         /// <summary>
+        /// The background under the name the run-time panel's project files give it.
+        /// </summary>
+        [JsonProperty]
+        public Brush BG_Color
+        {
+            set { BgColor = value; }
+        }
+
+        /// <summary>
         /// 背景图片: when set, BgColor is the image's brush, and the file keeps the image here.
         /// </summary>
         [JsonProperty]

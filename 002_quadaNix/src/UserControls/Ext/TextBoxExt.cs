@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Newtonsoft.Json;
+using quadaNix.GFigure.Models;
+using quadaNix.GFigure.Models.DSP;
+
+namespace quadaNix.GFigure.Controls
+{
+    /// <summary>
+    /// 数值框: a text box showing a value of a module (DisText) and taking a typed one.
+    /// </summary>
+    public class TextBoxExt : TextBox, IDSPUserBase, IBindingProperty
+    {
+        public static readonly DependencyProperty DisTextProperty = DependencyProperty.Register("DisText", typeof(string), typeof(TextBoxExt),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBoxExt)d).Text = (string)e.NewValue));
+
+        public TextBoxExt()
+        {
+            Width = 60;
+            Height = 24;
+        }
+
+        public string DisText
+        {
+            get { return (string)GetValue(DisTextProperty); }
+            set { SetValue(DisTextProperty, value); }
+        }
+
+        [JsonProperty]
+        public string TypeName
+        {
+            get { return GetType().FullName; }
+        }
+
+        [JsonProperty]
+        public double Pt_X { get; set; }
+
+        [JsonProperty]
+        public double Pt_Y { get; set; }
+
+        [JsonProperty]
+        public double MWidth
+        {
+            get { return Width; }
+            set { Width = value; }
+        }
+
+        [JsonProperty]
+        public double MHeight
+        {
+            get { return Height; }
+            set { Height = value; }
+        }
+
+        [JsonProperty]
+        public int ZIndex { get; set; }
+
+        [JsonProperty]
+        [PropertyGridVisible(true)]
+        public string ModuelID { get; set; }
+
+        [JsonProperty]
+        [PropertyGridVisible(true)]
+        public string IPAddr { get; set; }
+
+        [JsonProperty]
+        [PropertyGridVisible(true)]
+        public Enum_DSPModuleType DSPModuleType { get; set; }
+
+        [JsonProperty]
+        [PropertyGridVisible(true)]
+        public int InIndex { get; set; }
+
+        [JsonProperty]
+        [PropertyGridVisible(true)]
+        public int OutIndex { get; set; }
+
+        /// <summary>
+        /// 绑定路径 recorded by AddBindingProperties.
+        /// </summary>
+        [JsonProperty]
+        private Dictionary<EnumCtrlProperty, string> BindingProperties { get; } = new Dictionary<EnumCtrlProperty, string>();
+
+        public void AddBindingProperties(EnumCtrlProperty property, string path)
+        {
+            BindingProperties[property] = path;
+        }
+
+        /// <summary>
+        /// Takes the module's model as the data context and binds the recorded paths on it.
+        /// </summary>
+        public void BindData(BaseParam param)
+        {
+            DataContext = param;
+            ExtBinding.Apply(this, BindingProperties, p => p == EnumCtrlProperty.TextProperty ? DisTextProperty : null);
+        }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            DisText = Text;
+        }
+    }
+}
