@@ -95,6 +95,14 @@ namespace quadaNix.GFigure.Controls
         /// keeps the mixer as its data context (a copy finds its cell by the indexes); any other
         /// button has its cell as data context, bound by "Value".
         /// </summary>
+        /// <summary>
+        /// A XAML copy (a paste) leaves the data context out; the paste gives the copy the source's.
+        /// </summary>
+        protected override bool ShouldSerializeProperty(DependencyProperty dp)
+        {
+            return dp != DataContextProperty && base.ShouldSerializeProperty(dp);
+        }
+
         public void BindData(BaseParam param)
         {
             IRouter router = param as IRouter;

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls.Primitives;
 using Newtonsoft.Json;
 using quadaNix.GFigure.Models;
@@ -104,6 +105,14 @@ namespace quadaNix.GFigure.Controls
         [JsonProperty]
         [PropertyGridVisible(true)]
         public int OutIndex { get; set; }
+
+        /// <summary>
+        /// A XAML copy (a paste) leaves the data context out; the paste gives the copy the source's.
+        /// </summary>
+        protected override bool ShouldSerializeProperty(DependencyProperty dp)
+        {
+            return dp != DataContextProperty && base.ShouldSerializeProperty(dp);
+        }
 
         /// <summary>
         /// Takes the module's model as the data context.

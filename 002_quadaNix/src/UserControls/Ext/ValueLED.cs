@@ -90,6 +90,14 @@ namespace quadaNix.GFigure.Controls
         }
 
         /// <summary>
+        /// A XAML copy (a paste) leaves the data context out; the paste gives the copy the source's.
+        /// </summary>
+        protected override bool ShouldSerializeProperty(DependencyProperty dp)
+        {
+            return dp != DataContextProperty && base.ShouldSerializeProperty(dp);
+        }
+
+        /// <summary>
         /// Takes the module's model as the data context and binds the recorded paths on it.
         /// </summary>
         public void BindData(BaseParam param)
