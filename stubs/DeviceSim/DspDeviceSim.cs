@@ -17,9 +17,11 @@ namespace DeviceSim
     /// <summary>
     /// A DSP device on (address, ConfigBase.Protocol.DevicePort). Its parameter addresses: input
     /// channels DSP 299 and output channels DSP 295 ([channel][value]; field 1 gain, 2 mute,
-    /// 4 max gain, 5 min gain; names are input field 8 and output field 3, links input field 11
-    /// and output field 7), main mixer DSP 296 ([input | output &lt;&lt; 8][value]; field 1 on,
-    /// field 2 gain) and system DSP 297 ([value]; field 1 mute).
+    /// 4 max gain, 5 min gain, 6 phantom power, 9 phase; names are input field 8 and output
+    /// field 3, links input field 11 and output field 7), main mixer DSP 296 ([input | output
+    /// &lt;&lt; 8][value]; field 1 on, field 2 gain) and system DSP 297 ([value]; field 1 mute).
+    /// A parameter set is reported to the other programs logged in, a channel gain as the step
+    /// it made.
     /// </summary>
     public class DspDeviceSim : IDisposable
     {
@@ -35,6 +37,8 @@ namespace DeviceSim
             public short MinGain = -7200;
             public bool Mute;
             public bool Link;
+            public bool Phantom;
+            public bool Phase;
 
             public Channel Clone()
             {
@@ -195,7 +199,7 @@ namespace DeviceSim
                 case MsgType.MSG_SET_DEVPARAM:
                     if (msg.data.Length >= 6 && Apply(msg.data))
                     {
-                        Notify(from, MsgType.MSG_SET_DEVPARAM_RES, msg.data);
+                        Notify(from, MsgType.MSG_SET_DEVPARAM_RES, msg.data, false);
                     }
                     break;
                 case MsgType.MSG_SET_DEVPARAM_RES:
@@ -248,7 +252,8 @@ namespace DeviceSim
         }
 
         /// <summary>
-        /// Sets one parameter; false when the address is not one of the device's.
+        /// Sets one parameter; false when the address is not one of the device's. A channel gain's
+        /// value in data becomes the step from the old gain.
         /// </summary>
         private bool Apply(byte[] data)
         {
@@ -296,6 +301,7 @@ namespace DeviceSim
             switch (field)
             {
                 case 1:
+                    BitConverter.GetBytes((short)(value - channel.Gain)).CopyTo(data, 6);
                     channel.Gain = value;
                     return true;
                 case 2:
@@ -306,6 +312,12 @@ namespace DeviceSim
                     return true;
                 case 5:
                     channel.MinGain = value;
+                    return true;
+                case 6:
+                    channel.Phantom = value == 1;
+                    return true;
+                case 9:
+                    channel.Phase = value == 1;
                     return true;
             }
             return false;
@@ -512,13 +524,17 @@ namespace DeviceSim
         }
 
         /// <summary>
-        /// A change goes to every logged-in program and to the one that asked.
+        /// A change goes to every logged-in program and to the one that asked; without toSender,
+        /// not back to the one that made it when that one is logged in.
         /// </summary>
-        private void Notify(IPEndPoint from, MsgType type, byte[] data)
+        private void Notify(IPEndPoint from, MsgType type, byte[] data, bool toSender = true)
         {
             foreach (IPEndPoint client in clients)
             {
-                Send(client, type, data);
+                if (toSender || !client.Equals(from))
+                {
+                    Send(client, type, data);
+                }
             }
             if (!clients.Contains(from))
             {

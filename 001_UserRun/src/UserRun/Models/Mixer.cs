@@ -135,7 +135,7 @@ namespace UserRun.Models
         /// </summary>
         void Gain_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName== MethodBase.GetPropertyNameFromMethod2(() => (sender as ChanMixer).Gain)){
+            if (e.PropertyName== MethodBase.GetPropertyNameFromMethod2(() => (sender as GainNotifyValue).Value)){
                 // Only GainNotifyValue senders carry Row/Col; any other sender is ignored.
                 GainNotifyValue obj = (sender as GainNotifyValue);
                 if (obj != null)

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Linq;
 using quadaNix.Protocol.ProtocolStructs;
 using quadaNix.Common;
-using Protocol;
 using quadaNix.Protocol;
 using quadaNix.Protocol.DataStructs;
 using System.ComponentModel;

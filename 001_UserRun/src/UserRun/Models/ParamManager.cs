@@ -16,7 +16,7 @@ using quadaNix.Theme.Language;
 
 namespace UserRun.Models
 {
-    public class ParamManager
+    public partial class ParamManager
     {
         #region 成员
 

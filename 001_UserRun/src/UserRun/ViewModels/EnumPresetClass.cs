@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UserRun.Models;
 using quadaNix.Common;
-using UserRun.Themes;
 using System.Windows;
 
 namespace UserRun.ViewModels
