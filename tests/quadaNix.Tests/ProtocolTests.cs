@@ -27,7 +27,7 @@ namespace quadaNix.Tests
     public class ProtocolTests : IDisposable
     {
         static readonly IPAddress Local = IPAddress.Loopback;
-        static readonly Dispatcher UiDispatcher = StartDispatcher();
+        internal static readonly Dispatcher UiDispatcher = StartDispatcher();
 
         readonly BlockingCollection<NetEventArgs> found = new BlockingCollection<NetEventArgs>();
         readonly BlockingCollection<NetEventArgs> setups = new BlockingCollection<NetEventArgs>();
