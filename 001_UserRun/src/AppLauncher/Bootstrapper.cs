@@ -7,6 +7,7 @@ namespace AppLauncher
 {
     internal static class Bootstrapper
     {
+        [STAThread]
         internal static void Main(string[] args)
         {
             App app = new App();
