@@ -90,10 +90,12 @@ namespace quadaNix.GFigure.Controls
         }
 
         /// <summary>
-        /// 推子图片: when set, ThumbBackGroud is the image's brush.
+        /// 推子图片: the thumb's own picture (a plain grey one by default). When a project sets it,
+        /// ThumbBackGroud is the image's brush; the page view shows it again on a channel that
+        /// leaves its group.
         /// </summary>
         [JsonProperty]
-        public ImageContext ThumbBackGroudImage { get; set; }
+        public ImageContext ThumbBackGroudImage { get; set; } = new ImageContext { ImageData = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNoAAAAggCBd81ytgAAAABJRU5ErkJggg==" };
 
         /// <summary>
         /// Takes the module's model as the data context.

@@ -1354,14 +1354,19 @@ namespace UserRun.ViewModels
                                     UserMixerButton mixerBtn = item as UserMixerButton;
                                     var Title = mixerBtn.Title;
                                     // Saved mixer button indexes are 1-based and are turned into
-                                    // 0-based here, in place on the control. Title is read before
+                                    // 0-based here, in place on the control, once: a refresh finds
+                                    // the button in mixBtns. Title is read before
                                     // the index change and written back afterwards, so anything
                                     // the index setters do to Title does not last.
-                                    mixerBtn.InIndex = mixerBtn.InIndex - 1;
-                                    mixerBtn.OutIndex = mixerBtn.OutIndex - 1;
+                                    if (!this.mixBtns.Contains(mixerBtn))
+                                    {
+                                        mixerBtn.InIndex = mixerBtn.InIndex - 1;
+                                        mixerBtn.OutIndex = mixerBtn.OutIndex - 1;
+                                        this.mixBtns.Add(mixerBtn);
+                                    }
+
                                     mixerBtn.Title = Title;
                                     this.initParams(IPAddress.Parse(mixerBtn.IPAddr ?? "0.0.0.0"));
-                                    this.mixBtns.Add(mixerBtn);
                                     try
                                     {
                                         UserRun.Models.MainMixer model = MainMixerViewModel.MixerModel(IPAddress.Parse(mixerBtn.IPAddr));
@@ -2430,6 +2435,9 @@ namespace UserRun.ViewModels
         /// </summary>
         public void FullScreen()
         {
+            Application.Current.MainWindow.WindowState = WindowState.Normal;
+            Application.Current.MainWindow.WindowStyle = WindowStyle.None;
+            Application.Current.MainWindow.WindowState = WindowState.Maximized;
         }
 
         /// <summary>
@@ -2437,7 +2445,8 @@ namespace UserRun.ViewModels
         /// </summary>
         public void EndFullScreen()
         {
-
+            Application.Current.MainWindow.WindowStyle = WindowStyle.SingleBorderWindow;
+            Application.Current.MainWindow.WindowState = WindowState.Normal;
         }
 
         /// <summary>
