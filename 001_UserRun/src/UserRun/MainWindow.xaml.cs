@@ -31,11 +31,14 @@ namespace UserRun
         /// </summary>
         internal readonly UserMixerGain mixGain = new UserMixerGain();
 
-        /// <param name="startArgument">The project file to open, or empty.</param>
+        /// <summary>
+        /// Shows the window and opens the project file startArgument names (empty: none).
+        /// </summary>
         public MainWindow(string startArgument)
         {
             InitializeComponent();
-            menu_gainpanel.Items.Add(mixGain);
+            // Dragging the fader is no menu click: the panel stays open.
+            menu_gainpanel.Items.Add(new MenuItem { Header = mixGain, StaysOpenOnClick = true });
             // The view model reads the gain panel through Application.Current.MainWindow.
             Application.Current.MainWindow = this;
             CommonMsgManager.Start(Dispatcher);

@@ -8,11 +8,15 @@ namespace quadaNix.GFigure.Controls
     public class LabelControl : ModuleControlBase
     {
         /// <summary>
-        /// 关联切换页: the control belongs to the skip page; it shows and hides with it.
+        /// 关联切换页: the control belongs to the skip page; it shows and hides with it. A skip button
+        /// names the page it switches to, so it stays shown.
         /// </summary>
         public void InitSerialInfo(ControlBase skipPage)
         {
-            SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = skipPage });
+            if (ControlType != ControlType.UserSkipButton)
+            {
+                SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = skipPage });
+            }
         }
     }
 }
