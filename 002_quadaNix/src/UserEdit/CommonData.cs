@@ -18,7 +18,7 @@ namespace UserEdit
     /// Static state shared across the editor. Most members stay at their defaults or null until
     /// Init runs.
     /// </summary>
-    public class CommonData
+    public partial class CommonData
     {
         /// <summary>
         /// 高度

@@ -1,4 +1,3 @@
-using Common.Model;
 using quadaNix.Common;
 using quadaNix.Config;
 using quadaNix.GFigure;
@@ -6,8 +5,6 @@ using quadaNix.GFigure.CArrow;
 using quadaNix.GFigure.Models;
 using quadaNix.GFigure.UsControl;
 using quadaNix.Main.Models;
-using quadaNix.Main.ViewModel.TreeView;
-using quadaNix.OSGIBase;
 using quadaNix.Protocol;
 using quadaNix.Theme;
 using quadaNix.Theme.CDock;

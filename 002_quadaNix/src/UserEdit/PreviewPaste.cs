@@ -27,7 +27,7 @@ namespace UserEdit
     /// follows the mouse and snaps to alignment lines. On left-button release it creates real
     /// copies at the preview positions, bound to the same processor data as the sources.
     /// </summary>
-    public class PreviewPaste : Behavior
+    public partial class PreviewPaste : Behavior
     {
         private bool XG = false;
         private bool YG = false;

@@ -15,6 +15,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using quadaNix.Common;
 using quadaNix.Config;
+using quadaNix.Protocol;
 using quadaNix.GFigure;
 using quadaNix.GFigure.Controls;
 using quadaNix.GFigure.Models;
@@ -34,274 +35,33 @@ using Enum_DeviceIdom = quadaNix.Main.Models.Enum_DeviceIdom;
 using Enum_DSPModuleType = quadaNix.GFigure.Models.DSP.Enum_DSPModuleType;
 using Enum_TemplateApplyMode = quadaNix.Main.Models.Enum_TemplateApplyMode;
 namespace UserEdit.ViewModels {
-    public class MainWindowViewModel : ViewModelBase<MainWindowViewModel>
+    public partial class MainWindowViewModel : ViewModelBase<MainWindowViewModel>
     {
         private readonly ObservableCollection<PageLayerMenu> _layerPages;
-        private readonly ObservableCollection<LayoutDocument> _layoutDocuments;
 
-        public ObservableCollection<PageLayerMenu> LayerPages { get {return _layerPages;} }
-        public ObservableCollection<LayoutDocument> layoutDocuments { get { return _layoutDocuments; } }
         private Dictionary<Enum_LayoutType, LayoutAnchorable> dicAchorable;
 
-       public Collection<LayoutDocument> ListDoc = new Collection<LayoutDocument>();
         private int docId = 1;
 
-        private wnd_Page _popWindow;
         private LayoutDocumentPane _docPane;
 
         private int _displayPageWidthSetting = 1920;
         private int _displayPageHeightSetting = 1080;
 
-        public LayoutDocumentPane DocPane {
-            get { return _docPane; }
-            set {
-                _docPane = value;
-                // The handler is attached on every assignment; assigning the same pane twice
-                // subscribes twice.
-                _docPane.ChildrenCollectionChanged += DocPaneRefreshPageLayerMenu;
-            }
-        }
-
         private readonly object obj = new object();
 
         #region 属性
         
-        private  string _savedPath;
-
-        public string SavedPath {
-            get { return _savedPath; }
-            set {
-                _savedPath = value;
-                this.NotifyPropertyChanged(vm => vm.SavedPath);
-            }
-        }
-        
-        private bool _needSave = false;
-
-        public bool NeedSave {
-            get { return _needSave; }
-            set {
-                _needSave = value;
-                this.NotifyPropertyChanged(vm => vm.NeedSave);
-            }
-        }
-
-        private bool _unGroupEnable = true;
-
-        public bool UnGroupEnable {
-            get { return _unGroupEnable; }
-            set {
-                _unGroupEnable = value;
-                this.NotifyPropertyChanged(vm => vm.UnGroupEnable);
-            }
-        }
-
-        private bool _groupEnable = true;
-
-        public bool GroupEnable {
-            get { return _groupEnable; }
-            set {
-                _groupEnable = value;
-                this.NotifyPropertyChanged(vm => vm.GroupEnable);
-            }
-        }
-
-        private bool _relateSkipPageEnable = true;
-
-        public bool RelateSkipPageEnable {
-            get { return _relateSkipPageEnable; }
-            set {
-                _relateSkipPageEnable = value;
-                this.NotifyPropertyChanged(vm => vm.RelateSkipPageEnable);
-            }
-        }
-
-
-        private bool _unGroupLockEnable = true;
-
-        public bool UnGroupLockEnable {
-            get { return _unGroupLockEnable; }
-            set {
-                _unGroupLockEnable = value;
-                this.NotifyPropertyChanged(vm => vm.UnGroupLockEnable);
-            }
-        }
-
-        private bool _groupLockEnable = true;
-
-        public bool GroupLockEnable {
-            get { return _groupLockEnable; }
-            set {
-                _groupLockEnable = value;
-                this.NotifyPropertyChanged(vm => vm.GroupLockEnable);
-            }
-        }
-
-
         private Visibility _SaveStyleVisible = Visibility.Hidden;
-
-        public Visibility SaveStyleVisibility {
-            get { return _SaveStyleVisible; }
-            set {
-                _SaveStyleVisible = value;
-                this.NotifyPropertyChanged(vm => vm.SaveStyleVisibility);
-            }
-        }
 
         private Visibility _EditCommandcMdVisible = Visibility.Hidden;
 
-        public Visibility EditCommandCmdVisibility {
-            get { return _EditCommandcMdVisible; }
-            set {
-                _EditCommandcMdVisible = value;
-                this.NotifyPropertyChanged(vm => vm.EditCommandCmdVisibility);
-            }
-        }
-
-
         private Visibility _groupLockVisible = Visibility.Hidden;
-
-        public Visibility GroupLockVisibility {
-            get { return _groupLockVisible; }
-            set {
-                _groupLockVisible = value;
-                this.NotifyPropertyChanged(vm => vm.GroupLockVisibility);
-            }
-        }
-
-
-        private Visibility _maskVisible = Visibility.Hidden;
-
-        public Visibility MaskVisible {
-            get { return _maskVisible; }
-            set {
-                _maskVisible = value;
-                this.NotifyPropertyChanged(vm => vm.MaskVisible);
-            }
-        }
-
-        private bool _rulerVisible = true;
-
-        public bool RulerVisible {
-            get { return _rulerVisible; }
-            set
-            {
-                if (_rulerVisible == value) return;
-                _rulerVisible = value;
-                this.NotifyPropertyChanged(vm => vm.RulerVisible);
-                // Only rulers are toggled here. Each page's DrawingHost must already be in the
-                // pane.
-                VisibilityStateChanged(value);
-            }
-        }
-
-        private bool _componetsDocVisible = true;
-
-        public bool ComponetsDocVisible {
-            get { return _componetsDocVisible; }
-            set
-            {
-                _componetsDocVisible = value;
-                this.NotifyPropertyChanged(vm => vm.ComponetsDocVisible);
-            }
-        }
-
-        private bool _propertyDocVisible = true;
-
-        public bool PropertyDocVisible {
-            get { return _propertyDocVisible; }
-            set {
-                _propertyDocVisible = value;
-                this.NotifyPropertyChanged(vm => vm.PropertyDocVisible);
-            }
-        }
-
-        private bool _aerialViewVisible = true;
-
-        public bool AerialViewVisible
-        {
-            get { return _aerialViewVisible; }
-            set
-            {
-                if (_aerialViewVisible == value) return;
-                // Any real change toggles the state inside DocsVisibleStateChanged, which also
-                // flips the field and notifies. The assigned value itself is never stored here.
-                DocsVisibleStateChanged(Enum_LayoutType.AERIALVIEW);
-                this.NotifyPropertyChanged(vm => vm.AerialViewVisible);
-            }
-        }
 
         private bool _toolbarVisible = true;
 
-        public bool ToolBarVisible {
-            get { return _toolbarVisible; }
-            set {
-                _toolbarVisible = value;
-                this.NotifyPropertyChanged(vm => vm.ToolBarVisible);
-            }
-        }
-
         #region 复位，重做
-        public bool CanRedo
-        {
-            get
-            {
-                if (CommonData.MCurrentDrawingHost.DrawingControl.Drawing != null)
-                {
-                    return CommonData.MCurrentDrawingHost.DrawingControl.Drawing.ActionManager.CanRedo;
-                }
-                return false;
-            }
-        }
 
-        public bool CanUndo
-        {
-            get
-            {
-                if (CommonData.MCurrentDrawingHost.DrawingControl.Drawing != null)
-                {
-                    return CommonData.MCurrentDrawingHost.DrawingControl.Drawing.ActionManager.CanUndo;
-                }
-                return false;
-            }
-        }
-
-        public bool CanCopy
-        {
-            get
-            {
-                if (CommonData.MCurrentDrawingHost.DrawingControl.Drawing != null)
-                {
-                    int count=CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetCanCopySelectedFigures().Count();
-                    return count > 0;
-                }
-                return false;
-            }
-        }
-
-        public bool CanPaste
-        {
-            get
-            {
-                return quadaNix.GFigure.CommonData.ClipBoradUserEdit.Count>0;
-            }
-        }
-
-        public void UpdateRedoUndo()
-        {
-            this.NotifyPropertyChanged(vm => vm.CanRedo);
-            this.NotifyPropertyChanged(vm => vm.CanUndo);
-        }
-
-        public void UpdateCanCopyState()
-        {
-            this.NotifyPropertyChanged(vm => vm.CanCopy);
-        }
-
-        public void UpdateCanPasteState()
-        {
-            this.NotifyPropertyChanged(vm => vm.CanPaste);
-        }
         #endregion
         #endregion
 
@@ -336,165 +96,41 @@ namespace UserEdit.ViewModels {
         #region 文件
         
         #region 新建组件
-        public ICommand AddFileCmd
-        {
-            get { return new DelegateCommand(AddFileExecute); }
-        }
         #endregion
 
         #region 保存项目
-        public ICommand FileSaveAsCmd {
-            get {
-                return new DelegateCommand(FileSaveAsExecute);
-            }
-        }
-        public ICommand FileSaveCmd {
-            get {
-                return new DelegateCommand(FileSaveExecute);
-            }
-        }
         #endregion
 
-        public ICommand DocsVisibleCmd {
-            get { return new DelegateCommand<Enum_LayoutType>(DocsVisibleStateChanged); }
-        }
-
         #region 打开项目
-        public ICommand FileOpenCmd {
-            get {
-                return new DelegateCommand(FileOpenExecute);
-            }
-        }
         #endregion
         #endregion
 
         #region 编辑
         #region 复位，重做
-        public ICommand UndoCmd
-        {
-            get { return new DelegateCommand(Undo); }
-        }
-        public ICommand RedoCmd
-        {
-            get { return new DelegateCommand(Redo); }
-        }
         #endregion
         #endregion
 
         #region 微调
-        public ICommand AlignLeftCmd {
-            get {
-                return new DelegateCommand(AlignLeftExecute);
-            }
-        }
-        public ICommand AlignRightCmd {
-            get {
-                return new DelegateCommand(AlignRightExecute);
-            }
-        }
-        public ICommand AlignTopCmd {
-            get {
-                return new DelegateCommand(AlignTopExecute);
-            }
-        }
-        public ICommand AlignBottomCmd {
-            get {
-                return new DelegateCommand(AlignBottomExecute);
-            }
-        }
-        public ICommand AlignVCenterCmd {
-            get {
-                return new DelegateCommand(AlignVCenterExecute);
-            }
-        }
-        public ICommand AlignHCenterCmd {
-            get {
-                return new DelegateCommand(AlignHCenterExecute);
-            }
-        }
         #endregion
 
         #region 置顶置底
-        public ICommand BringToFrontCmd {
-            get {
-                return new DelegateCommand(BringToFrontExecute);
-            }
-        }
-        public ICommand SendToBackCmd {
-            get {
-                return new DelegateCommand(SendToBackExecute);
-            }
-        }
 
-        public ICommand BringForwardCmd {
-            get {
-                return new DelegateCommand(BringForwardExecute);
-            }
-        }
-
-        public ICommand SendBackwardCmd {
-            get {
-                return new DelegateCommand(SendBackwardExecute);
-            }
-        }
         #endregion
 
         #region 组合/取消组合
-        public ICommand GroupCmd {
-            get { return new DelegateCommand(GroupExecute); }
-        }
 
-        public ICommand UnGroupCmd {
-            get { return new DelegateCommand(UnGroupExecute); }
-        }
         #endregion
 
         #region 样式
-        public ICommand SaveStyleCmd {
-            get {
-                return new DelegateCommand(SaveStyleExcute);
-            }
-        }
 
-        public ICommand ApplyStyleCmd {
-            get {
-                return new DelegateCommand(ApplyStyleExcute);
-            }
-        }
         #endregion
 
         #region 等距微调
-        public ICommand AlignEqVDistanceCmd
-        {
-            get { return new DelegateCommand(EqVDistanceExecute); }
-        }
 
-        public ICommand AlignEqHDistanceCmd
-        {
-            get { return new DelegateCommand(EqHDistanceExecute); }
-        }
-
-        public ICommand AlignNoneVDistanceCmd
-        {
-            get { return new DelegateCommand(NoneVDistanceExecute); }
-        }
-
-        public ICommand AlignNoneHDistanceCmd
-        {
-            get { return new DelegateCommand(NoneHDistanceExecute); }
-        }
         #endregion
         #endregion
 
         #region 组态
-        /// <summary>
-        /// 编译命令
-        /// </summary>
-        public ICommand CompileCmd {
-            get {
-                return new DelegateCommand(CompileCmdExcute);
-            }
-        }
         private void CompileCmdExcute() {
             if (quadaNix.UI.CommonData.CMainWindowViewModel == null)
             {
@@ -502,27 +138,6 @@ namespace UserEdit.ViewModels {
             }
             quadaNix.UI.CommonData.CMainWindowViewModel.CompileProject();
             OnCompile();
-        }
-
-        /// <summary>
-        /// 通知编译状态改变
-        /// </summary>
-        public void OnCompile() {
-            // Run mode enables the controls so they respond, and clears their selection. Edit mode
-            // disables them, so they act only as placed figures.
-            SetUserEditLock(true);
-            HideLayout(Enum_LayoutType.COMPONETS);
-            HideLayout(Enum_LayoutType.PROPERTY);
-            RulerVisible = false;
-            ToolBarVisible = false;
-        }
-        /// <summary>
-        /// 取消编译命令
-        /// </summary>
-        public ICommand UnrunProjectCmd {
-            get {
-                return new DelegateCommand(UnrunProjectCmdExcute);
-            }
         }
 
         private void UnrunProjectCmdExcute() {
@@ -537,18 +152,6 @@ namespace UserEdit.ViewModels {
         private void PushArchiveCmdExcute() {
             if (quadaNix.UI.CommonData.CMainWindowViewModel == null) return;
             quadaNix.UI.CommonData.CMainWindowViewModel.ConnectAndPushArchive();
-        }
-
-        /// <summary>
-        /// 通知取消编译状态
-        /// </summary>
-        public void OnUnrunProject()
-        {
-            SetUserEditLock(false);
-            ShowLayout(Enum_LayoutType.COMPONETS);
-            ShowLayout(Enum_LayoutType.PROPERTY);
-            RulerVisible = true;
-            ToolBarVisible = true;
         }
 
         /// <summary>
@@ -574,34 +177,12 @@ namespace UserEdit.ViewModels {
             }
         }
 
-        /// <summary>
-        /// 推送档案
-        /// </summary>
-        public ICommand PushArchiveCmd {
-            get {
-                return new DelegateCommand(PushArchiveCmdExcute);
-            }
-        }
-
-        /// <summary>
-        /// 生成换页按钮，暂时弃用
-        /// </summary>
-        public ICommand GenPageButtonCmd {
-            get {
-                return new DelegateCommand(GenPageButtonCmdExcute);
-            }
-        }
         private void GenPageButtonCmdExcute()
         {
         }
         #endregion
 
         #region 帮助
-        public ICommand AboutCmd {
-            get {
-                return new DelegateCommand(AboutCmdExcute);
-            }
-        }
 
         private void AboutCmdExcute()
         {
@@ -611,31 +192,11 @@ namespace UserEdit.ViewModels {
         #region 样式管理
 
 
-        public ICommand SaveStyleToLocalCmd
-        {
-            get { return new DelegateCommand(() =>
-                                                  {
-                                                      ControlStyleSelecteManager.Instance.SaveStyleFile(Path.Combine(Application.Current.Resources["UserEditStyleConfig"].ToString()));
-                                                  }); }
-        }
-
-        public ICommand LoadStyleCmd
-        {
-            get { return new DelegateCommand(() =>
-                                                  {
-                                                      ControlStyleSelecteManager.Instance.openJsonFile(Path.Combine(Application.Current.Resources["UserEditStyleConfig"].ToString()));
-                                                  }); }
-        }
-
         #endregion
 
         #region 右键菜单
 
         #region 编辑脚本
-        public ICommand EditCommandCmd
-        {
-            get { return new DelegateCommand(EditCommandCmdExecute); }
-        }
 
         private void EditCommandCmdExecute()
         {
@@ -677,11 +238,6 @@ namespace UserEdit.ViewModels {
 
         #region 添加组锁
 
-        public ICommand GroupLockCmd
-        {
-            get { return new DelegateCommand(GroupLockCmdExecute); }
-        }
-
         private void GroupLockCmdExecute()
         {
             var currentSelectedMenus = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
@@ -695,11 +251,6 @@ namespace UserEdit.ViewModels {
                     ((UserCheckButton)item).GroupName = groupName;
                 }
             }
-        }
-
-        public ICommand UnGroupLockCmd
-        {
-            get { return new DelegateCommand(UnGroupLockCmdExecute); }
         }
 
         private void UnGroupLockCmdExecute()
@@ -796,101 +347,10 @@ namespace UserEdit.ViewModels {
         #region 跨器工具
 
         #region 设置模板
-        public ICommand SetTemplateCmd {
-            get {
-                return new DelegateCommand(SetTemplate);
-            }
-        }
-        public void SetTemplate()
-        {
-            wnd_resTemplate wnd = new wnd_resTemplate();
-            wnd.Owner = Application.Current.MainWindow;
-            wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            if (wnd.ShowDialog().Value)
-            {
-                if (wnd.ApplyMode == Enum_TemplateApplyMode.ApplyCurrentPage)
-                {
-                    // Page size in units is the template size divided by its density. For example,
-                    // 2160 / 2 gives 1080.
-                    _displayPageWidthSetting = (int)(wnd.SelectedTemplate.MWidth / wnd.SelectedTemplate.Density);
-                    _displayPageHeightSetting = (int)(wnd.SelectedTemplate.MHeight / wnd.SelectedTemplate.Density);
-                    CommonData.MCurrentDrawingHost.DrawingControl.DisplayPageHeight = _displayPageHeightSetting;
-                    CommonData.MCurrentDrawingHost.DrawingControl.DisplayPageWidth = _displayPageWidthSetting;
-                    CommonData.MCurrentDrawingHost.HRuler.Width = _displayPageWidthSetting;
-                    CommonData.MCurrentDrawingHost.VRuler.Width = _displayPageHeightSetting;
-                    CommonData.MCurrentDrawingHost.HRuler.InitWidth = _displayPageWidthSetting;
-                    CommonData.MCurrentDrawingHost.VRuler.InitHeight = _displayPageHeightSetting;
-                    CommonData.CanvasHeight = _displayPageHeightSetting;
-                    CommonData.CanvasWidth = _displayPageWidthSetting;
-                    CommonData.DeviceIdom = wnd.SelectedTemplate.DeviceIdom;
-                    CommonData.MCurrentDrawingHost.DrawingControl.DeviceIdom = wnd.SelectedTemplate.DeviceIdom;
-                    CommonData.MCurrentDrawingHost.CurrentDrawing.RaiseSelectionChanged(CommonData.MCurrentDrawingHost.CurrentDrawing.GetSelectedFigures());
-                    // Any device type other than PC shows the mobile marker on the page.
-                    if (wnd.SelectedTemplate.DeviceIdom != Enum_DeviceIdom.PC)
-                    {
-                        CommonData.MCurrentDrawingHost.ShowMobileIcon();
-                    }
-                    else
-                    {
-                        CommonData.MCurrentDrawingHost.HideMobileIcon();
-                    }
-                }
-                else if (wnd.ApplyMode == Enum_TemplateApplyMode.ApplyAllPage)
-                {
-                    foreach (var item in ListDoc)
-                    {
-                        var dhost = item.Content as DrawingHost;
-                        if (dhost != null)
-                        {
-                            _displayPageWidthSetting = (int)(wnd.SelectedTemplate.MWidth / wnd.SelectedTemplate.Density);
-                            _displayPageHeightSetting = (int)(wnd.SelectedTemplate.MHeight / wnd.SelectedTemplate.Density);
-                            dhost.DrawingControl.DisplayPageHeight = _displayPageHeightSetting;
-                            dhost.DrawingControl.DisplayPageWidth = _displayPageWidthSetting;
-                            dhost.HRuler.Width = _displayPageWidthSetting;
-                            dhost.VRuler.Width = _displayPageHeightSetting;
-                            dhost.HRuler.InitWidth = _displayPageWidthSetting;
-                            dhost.VRuler.InitHeight = _displayPageHeightSetting;
-                            CommonData.CanvasHeight = _displayPageHeightSetting;
-                            CommonData.CanvasWidth = _displayPageWidthSetting;
-                            CommonData.DeviceIdom = wnd.SelectedTemplate.DeviceIdom;
-                            dhost.DrawingControl.DeviceIdom = wnd.SelectedTemplate.DeviceIdom;
-                            // Only the current page re-raises selection, so its property view
-                            // picks up the new size.
-                            if (dhost == CommonData.MCurrentDrawingHost)
-                            {
-                                CommonData.MCurrentDrawingHost.CurrentDrawing.RaiseSelectionChanged(CommonData.MCurrentDrawingHost.CurrentDrawing.GetSelectedFigures());
-                            }
-
-                            if (wnd.SelectedTemplate.DeviceIdom != Enum_DeviceIdom.PC)
-                            {
-                                dhost.ShowMobileIcon();
-                            }
-                            else
-                            {
-                                dhost.HideMobileIcon();
-                            }
-                        }
-                    }
-                }
-            }
-        }
         #endregion
         #endregion
 
         #region 同步到手机
-        public ICommand SyncToMobileCmd {
-            get {
-                return new DelegateCommand(SyncToMobile);
-            }
-        }
-        public void SyncToMobile()
-        {
-            PrepareUpgradeData();
-            wnd_sendToMobile sendWnd = new wnd_sendToMobile();
-            sendWnd.Owner = Application.Current.MainWindow;
-            sendWnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            sendWnd.ShowDialog();
-        }
 
         private void PrepareUpgradeData()
         {
@@ -903,61 +363,6 @@ namespace UserEdit.ViewModels {
         #endregion
 
         #region 替换Ip
-        public ICommand ReplaceIpCmd {
-            get {
-                return new DelegateCommand(ReplaceIp);
-            }
-        }
-        public void ReplaceIp()
-        {
-            bool res=false;
-
-            Dictionary<int, string> listDoc=new Dictionary<int, string>();
-            int index = 0;
-            foreach (var item in ListDoc)
-            {
-                listDoc.Add(index,item.Title);
-                index++;
-            }
-
-            var replaceIpWindow=new wnd_replaceIp(listDoc);
-
-            replaceIpWindow.Owner = Application.Current.MainWindow;
-            replaceIpWindow.WindowStartupLocation=WindowStartupLocation.CenterOwner;
-            if (replaceIpWindow.ShowDialog().Value)
-            {
-                // The dialog's last index, or anything beyond it, means every visible page. Any
-                // lower index means that single page.
-                if (replaceIpWindow.ReplacePageIndex >=listDoc.Count-1)
-                {
-                    foreach (var item in ListDoc)
-                    {
-                        if (!item.IsVisible) continue;
-                        // Only the result for the last visible page is kept. The success message
-                        // therefore depends on that page alone.
-                        res = ChangeIp(item,replaceIpWindow);
-                    }
-                }
-                else
-                {
-                    res=ChangeIp(ListDoc[replaceIpWindow.ReplacePageIndex],replaceIpWindow);
-                }
-                var win = new PopupWindow();
-                win.Owner = Application.Current.MainWindow;
-                if (res)
-                {
-                    NeedSave = true;
-                    string msg = Application.Current.TryFindResource("MsgReplaceIpSucceed").ToString();
-                    win.ShowMessage(msg, EnumButtonStyle.OK, EnumWndMessageType.OK);
-                }
-                else
-                {
-                    string msg = Application.Current.TryFindResource("MsgReplaceIpFailed").ToString();
-                    win.ShowMessage(msg, EnumButtonStyle.OK, EnumWndMessageType.WARNING);
-                }
-
-            }
-        }
 
         private static bool ChangeIp(LayoutDocument curDocument,wnd_replaceIp repIpWins)
         {
@@ -1030,12 +435,6 @@ namespace UserEdit.ViewModels {
 
         #region 页面关联换页按钮
 
-        public ICommand RelateSkipPageCmd {
-            get {
-                return new DelegateCommand(PageRelatedExecute);
-            }
-        }
-
         /// <summary>
         /// 关联页面跳转
         /// </summary>
@@ -1063,12 +462,6 @@ namespace UserEdit.ViewModels {
         #endregion
 
         #region 旋转90度
-
-        public ICommand RotateCmd {
-            get {
-                return new DelegateCommand(RotateExecute);
-            }
-        }
 
         /// <summary>
         /// 旋转90度
@@ -1164,48 +557,9 @@ namespace UserEdit.ViewModels {
 
         #region 复位与重做
 
-        public void Undo()
-        {
-            if (CommonData.IsProjectRunning) return;
-            
-            // Undo and redo act only while the page uses the edit dragger behaviour, and never
-            // while the project runs.
-            var CanUndoNow = CommonData.MCurrentDrawingHost.CurrentDrawing.Behavior is UserEditDragger;
-            if (CanUndoNow)
-            {
-                CommonData.MCurrentDrawingHost.DrawingControl.Undo();
-                if (Behavior.Default is UserEditDragger)
-                    ((UserEditDragger) Behavior.Default).Drawing.RaiseSelectionChanged(
-                        ((UserEditDragger) Behavior.Default).Drawing.GetSelectedModule());
-            }
-        }
-        public void Redo()
-        {
-            if (CommonData.IsProjectRunning) return;
-            var CanUndoNow = CommonData.MCurrentDrawingHost.CurrentDrawing.Behavior is UserEditDragger;
-            if (CanUndoNow)
-            {
-                CommonData.MCurrentDrawingHost.DrawingControl.Redo();
-                if (Behavior.Default is UserEditDragger)
-                    Utilities.UpdateResizeBox(((UserEditDragger) Behavior.Default).Drawing);
-            }
-        }
         #endregion
 
         #endregion
-
-        public MainWindowViewModel()
-        {
-            InitMessageListener();
-            dicAchorable = new Dictionary<Enum_LayoutType, LayoutAnchorable>();
-            RulerVisible = true;
-            _layerPages = new ObservableCollection<PageLayerMenu>();
-
-            //加载样式库
-            LoadStyleCmd.Execute(null);
-            ConfigHelper.ReadPackageInfoData();
-
-        }
 
         private void _propertyDocVisible_PropertyVisibilityChanged(object sender, EventArgs e)
         {
@@ -1225,16 +579,6 @@ namespace UserEdit.ViewModels {
             PresetEditor.ValueChangedEvent += ActionManagerCollectionOnChange;
         }
         #endregion
-
-        public void ActionManagerCollectionOnChange()
-        {
-            NeedSave = true;
-        }
-
-        public void ActionManagerCollectionOnChange(object sender, EventArgs e)
-        {
-            NeedSave = true;
-        }
 
         private void DocPaneRefreshPageLayerMenu(object sender, EventArgs e)
         {
@@ -1824,14 +1168,6 @@ namespace UserEdit.ViewModels {
 
         #region
 
-        public void AddLayouts(Enum_LayoutType layoutType, LayoutAnchorable layout)
-        {
-            if (!dicAchorable.ContainsKey(layoutType))
-            {
-                // Only the first anchorable registered for each type is kept.
-                dicAchorable.Add(layoutType, layout);
-            }
-        }
         #region 添加IC界面
 
         /// <summary>
@@ -1868,30 +1204,6 @@ namespace UserEdit.ViewModels {
             AddSystemDiagramDoc(systemDSPViewTitle);
         }
 
-        public LayoutDocument AddSystemDiagramDoc(string title) {
-            LayoutDocument layoutDocument = new LayoutDocument();
-            layoutDocument.Title = title;
-            layoutDocument.CanClose = true;
-            DrawingHost view = new DrawingHost(Enum_ComponentType.DEVICE, Lib.NewGuid16());
-            layoutDocument.Content = view;
-            BindDocEvent(layoutDocument);
-            ListDoc.Add(layoutDocument);
-            view.Title = title;
-            DocPane.Children.Add(layoutDocument);
-            PageLayerMenu pageLayerMenu = new PageLayerMenu();
-            pageLayerMenu.Name = title;
-            PageLayerMenu PageControlLayerMenu = new PageLayerMenu();
-            PageControlLayerMenu.Name = Application.Current.TryFindResource("MenuPageControls").ToString();
-            pageLayerMenu.Menus.Add(PageControlLayerMenu);
-            PageLayerMenu PageStructureLayerMenu = new PageLayerMenu();
-            PageStructureLayerMenu.Name = Application.Current.TryFindResource("MenuPageStructures").ToString();
-            PageControlLayerMenu.Menus.Add(PageStructureLayerMenu);
-            LayerPages.Add(pageLayerMenu);
-            // docId follows the page count, so numbering restarts from the count after pages are
-            // closed.
-            docId = ListDoc.Count;
-            return layoutDocument;
-        }
         private void BindDocEvent(LayoutDocument layoutDocument)
         {
 
@@ -1966,12 +1278,12 @@ namespace UserEdit.ViewModels {
             
             ofd.Filter =
                 Application.Current.TryFindResource("DocumentFilter").ToString() +
-                 ConfigHelper.UserFileExt + "|" + "All files" + "|*.*";
+                 quadaNix.Config.ConfigHelper.UserFileExt + "|" + "All files" + "|*.*";
             if (ofd.ShowDialog() == DialogResult.OK)
             {
                 // Only files ending with the configured project extension are accepted, compared
                 // case-sensitively.
-                if (Path.GetExtension(ofd.FileName) != "." +ConfigHelper.UserFileExt)
+                if (Path.GetExtension(ofd.FileName) != "." +quadaNix.Config.ConfigHelper.UserFileExt)
                 {
                     System.Windows.MessageBox.Show(Application.Current.TryFindResource("DocumentFilterError").ToString());
                     return;
@@ -2016,47 +1328,6 @@ namespace UserEdit.ViewModels {
         private void FileSaveExecute()
         {
             FileSave();
-        }
-        /// <summary>
-        /// 文件保存
-        /// </summary>
-        /// <returns></returns>
-        public bool FileSave()
-        {
-            if (string.IsNullOrEmpty(SavedPath))
-            {
-                
-                return FileSaveAs();
-            }
-            else
-            {
-                return FileSaveAs(SavedPath);
-            }
-
-        }
-        /// <summary>
-        /// 另存为
-        /// </summary>
-        private bool FileSaveAs()
-        {
-            SaveFileDialog sfd = new SaveFileDialog();
-
-            sfd.Filter =
-                Application.Current.TryFindResource("DocumentFilter").ToString() +
-                 ConfigHelper.UserFileExt + "|" + "All files" + "|*.*";
-            if (sfd.ShowDialog() == DialogResult.OK)
-            {
-                if (Path.GetExtension(sfd.FileName) != "." + ConfigHelper.UserFileExt)
-                {
-                    System.Windows.MessageBox.Show(Application.Current.TryFindResource("DocumentFilterError").ToString());
-                    return false;
-                }
-                else
-                {
-                    return  FileSaveAs(sfd.FileName);
-                }
-            }
-            return false;
         }
         private  bool FileSaveAs(string path)
         {
@@ -2130,11 +1401,6 @@ namespace UserEdit.ViewModels {
         }
         #endregion
         #region 释放资源
-        public void Dispose() {
-            MsgManager.DocOpened -= DrawingHostDocOpened;
-            MsgManager.ResizeBoxMenuOpened -= ResizeBoxMenuOpenedHandler;
-            LayoutContent.PropertyVisibilityChanged -= new EventHandler(_propertyDocVisible_PropertyVisibilityChanged);
-         }
 
         #endregion
 

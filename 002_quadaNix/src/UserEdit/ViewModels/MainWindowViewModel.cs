@@ -27,6 +27,7 @@ using quadaNix.GFigure.Controls.User;
 using quadaNix.Common;
 using System.Collections.Concurrent;
 using quadaNix.Main.Models;
+using ConfigHelper = quadaNix.Config.ConfigHelper;
 
 namespace UserEdit.ViewModels
 {
@@ -35,7 +36,7 @@ namespace UserEdit.ViewModels
     /// editing, alignment, file and template commands, and it always acts on
     /// CommonData.MCurrentDrawingHost.
     /// </summary>
-    public class MainWindowViewModel : ViewModelBase<MainWindowViewModel>
+    public partial class MainWindowViewModel : ViewModelBase<MainWindowViewModel>
     {
         #region binding 
         readonly ObservableCollection<PageLayerMenu> _LayerPages;
@@ -51,7 +52,6 @@ namespace UserEdit.ViewModels
         public Collection<LayoutDocument> ListDoc;
 
         Dictionary<Enum_LayoutType, LayoutAnchorable> dictionary;
-        private wnd_Page _pageWindow;
         public LayoutDocumentPane DocPane { get; set; }
 
         private int _docIndex;

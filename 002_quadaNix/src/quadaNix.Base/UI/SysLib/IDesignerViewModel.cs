@@ -1,20 +1,10 @@
-using System.Windows.Input;
-
 namespace quadaNix.UI.SysLib
 {
     /// <summary>
-    /// The DSP designer's main view model, as the editor and its dialogs use it.
+    /// The DSP designer's main view model, as the editor uses it.
     /// </summary>
     public interface IDesignerViewModel
     {
-        bool NeedSave { get; set; }
-
-        ICommand PushArchiveCmd { get; }
-
-        ICommand CompileCmd { get; }
-
-        ICommand UnrunProjectCmd { get; }
-
         /// <summary>
         /// 编译并运行 the project.
         /// </summary>

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using quadaNix.Shell;
-using quadaNix.Strings;
 using quadaNix.GFigure.Controls;
 using SimpleMvvmToolkit;
 using quadaNix.Theme;
@@ -197,7 +195,7 @@ namespace quadaNix.UI.Dialogs
             if (IsEdit())
             {
 
-                CommonData.CMainWindowViewModel.NeedSave = true;
+                UserEdit.CommonData.CMainWindowViewModel.NeedSave = true;
             }
         }
 

@@ -1,7 +1,6 @@
 using quadaNix.Config;
 using quadaNix.GFigure;
 using quadaNix.GFigure.Controls;
-using quadaNix.Main.Base.Models;
 using quadaNix.Theme;
 using System.Collections;
 using System.CodeDom.Compiler;

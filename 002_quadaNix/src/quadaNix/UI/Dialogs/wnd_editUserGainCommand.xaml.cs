@@ -3,7 +3,6 @@ using quadaNix.UI.SysLib;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using UIShell.Common.CTRLTool.Drawing.Figure;
 
 namespace quadaNix.UI.Dialogs
 {

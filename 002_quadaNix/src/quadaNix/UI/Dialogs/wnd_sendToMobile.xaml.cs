@@ -59,10 +59,10 @@ namespace quadaNix.UI.Dialogs
         {
             // The timer is one-shot: it stops on the first tick and SearchOnline restarts it.
             dispatcherTimer.Stop();
-            CommonData.DeviceListViewModel.SortDevices();
+            UserEdit.CommonData.DeviceListViewModel.SortDevices();
             // The data context is set only after the search wait so the grid binds to the sorted
             // list.
-            this.DataContext = CommonData.DeviceListViewModel;
+            this.DataContext = UserEdit.CommonData.DeviceListViewModel;
             gridMask.Visibility = Visibility.Hidden;
             progressRing.IsIndeterminate = false;
 
@@ -77,7 +77,7 @@ namespace quadaNix.UI.Dialogs
         {
             // Works on the shared list directly; the check boxes follow through the IsSelected
             // binding.
-            foreach (var device in CommonData.DeviceListViewModel.DeviceList)
+            foreach (var device in UserEdit.CommonData.DeviceListViewModel.DeviceList)
             {
                 device.IsSelected = true;
             }
@@ -88,7 +88,7 @@ namespace quadaNix.UI.Dialogs
         /// </summary>
         private void SelectAll_Unchecked(object sender, RoutedEventArgs e)
         {
-            foreach (var device in CommonData.DeviceListViewModel.DeviceList)
+            foreach (var device in UserEdit.CommonData.DeviceListViewModel.DeviceList)
             {
                 device.IsSelected = false;
             }
@@ -106,7 +106,7 @@ namespace quadaNix.UI.Dialogs
         private void btn_ok_Click(object sender, RoutedEventArgs e)
         {
             // Starts an upgrade on every selected device and leaves the dialog open.
-            foreach (var device in CommonData.DeviceListViewModel.DeviceList)
+            foreach (var device in UserEdit.CommonData.DeviceListViewModel.DeviceList)
             {
                 if (device.IsSelected)
                 {
@@ -133,7 +133,7 @@ namespace quadaNix.UI.Dialogs
             progressRing.IsIndeterminate = true;
 
             HelperCollection.DicMsgManager.Clear();
-            CommonData.DeviceListViewModel.DeviceList.Clear();
+            UserEdit.CommonData.DeviceListViewModel.DeviceList.Clear();
             CmdManager.SearchNetMobleDevices();
         }
 

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using quadaNix.Common;
 using quadaNix.UI.Domain;
+using quadaNix.Protocol;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -249,15 +250,15 @@ namespace quadaNix.UI.Dialogs
         void addKeys()
         {
             //save
-            KeyBinding saveK = new KeyBinding(CommonData.CMainWindowViewModel.PushArchiveCmd, Key.F5, ModifierKeys.None);
+            KeyBinding saveK = new KeyBinding(UserEdit.CommonData.CMainWindowViewModel.PushArchiveCmd, Key.F5, ModifierKeys.None);
             // The shortcuts call the main window's commands, so they also work while this dialog
             // has focus.
             this.InputBindings.Add(saveK);
 
-            KeyBinding compileK = new KeyBinding(CommonData.CMainWindowViewModel.CompileCmd, Key.F6, ModifierKeys.None);
+            KeyBinding compileK = new KeyBinding(UserEdit.CommonData.CMainWindowViewModel.CompileCmd, Key.F6, ModifierKeys.None);
             this.InputBindings.Add(compileK);
 
-            KeyBinding unrunK = new KeyBinding(CommonData.CMainWindowViewModel.UnrunProjectCmd, Key.F7, ModifierKeys.None);
+            KeyBinding unrunK = new KeyBinding(UserEdit.CommonData.CMainWindowViewModel.UnrunProjectCmd, Key.F7, ModifierKeys.None);
             this.InputBindings.Add(unrunK);
         }
 
