@@ -535,6 +535,7 @@ namespace UserEdit
 				// come first so WPF's mouse capture does not keep the press.
 				SendMessage(CriticalHandle, 0xA1, 0x02, 0);
 			}
+			e.Handled = true;
 		}
 
 

@@ -1465,7 +1465,7 @@ namespace UserEdit.ViewModels
         private void UnGroup()
         {
             List<ControlBase> controlBases = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
-            var groupID = controlBases.FirstOrDefault().GroupID;
+            var groupID = controlBases.FirstOrDefault()?.GroupID;
             if (string.IsNullOrEmpty(groupID))
             {
                 return;

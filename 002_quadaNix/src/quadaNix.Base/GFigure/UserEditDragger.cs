@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -15,7 +15,7 @@ namespace quadaNix.GFigure
     /// group; Ctrl adds or removes), dragging moves the selection with alignment to the other
     /// figures, dragging on empty canvas draws a selection band, dragging a handle of the
     /// selection box resizes a single figure. Ctrl+C copies the selection to the clipboard list,
-    /// Ctrl+V hands the drawing to the program's paste behaviour, Delete removes the selection.
+    /// Ctrl+V asks the program for its paste behaviour.
     /// Every change is one undoable action.
     /// </summary>
     public class UserEditDragger : Behavior
@@ -28,6 +28,12 @@ namespace quadaNix.GFigure
         private Rect startBounds;
         private Rectangle band;
         private Point[][] align = new Point[2][];
+
+        /// <summary>
+        /// Ctrl+V with copied figures: the program puts its paste behaviour (the editor's
+        /// PreviewPaste) on the current page until the paste ends.
+        /// </summary>
+        public static event Action PasteRequested;
 
         public override void Stopping()
         {
@@ -187,14 +193,7 @@ namespace quadaNix.GFigure
             }
             else if (ctrl && e.Key == Key.V && CommonData.ClipBoradUserEdit.Count > 0)
             {
-                // The paste behaviour is the program's own (in the editor its PreviewPaste); it
-                // becomes the default and this drawing's behaviour until the paste ends.
-                Behavior paste = LoadBehaviors(Assembly.GetEntryAssembly()).FirstOrDefault(b => !(b is UserEditDragger));
-                if (paste != null)
-                {
-                    Default = paste;
-                    Drawing.Behavior = paste;
-                }
+                PasteRequested?.Invoke();
                 e.Handled = true;
             }
         }
