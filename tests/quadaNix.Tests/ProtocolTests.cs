@@ -299,7 +299,7 @@ namespace quadaNix.Tests
         {
             int interval = ConfigBase.Protocol.PulsInterval, timeout = ConfigBase.Protocol.PulsTimeout;
             ConfigBase.Protocol.PulsInterval = 100;
-            ConfigBase.Protocol.PulsTimeout = 600;
+            ConfigBase.Protocol.PulsTimeout = 1000;
             try
             {
                 dsp = new DspDeviceSim(Local, "Hall", 16, 12, false);
