@@ -113,7 +113,9 @@ namespace quadaNix.GFigure
             if (typeof(Brush).IsAssignableFrom(type))
             {
                 Button swatch = new Button { Height = 20, Background = value as Brush };
-                swatch.Click += (s, e) => CommonData.WndColorPicker.Pick(value as Brush, swatch.PointToScreen(new Point(0, swatch.ActualHeight)),
+                // PointToScreen gives device pixels; the picker's Left and Top are device-independent units.
+                swatch.Click += (s, e) => CommonData.WndColorPicker.Pick(value as Brush,
+                    PresentationSource.FromVisual(swatch).CompositionTarget.TransformFromDevice.Transform(swatch.PointToScreen(new Point(0, swatch.ActualHeight))),
                     brush => Commit(property.Name, brush));
                 return swatch;
             }
