@@ -1262,8 +1262,8 @@ namespace UserEdit.ViewModels
         {
             List<ControlBase> controlBases = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
 
-            // The edit item is shown for a single jump-page, check or plain button; matching is by
-            // name substring of TypeName.
+            // The edit item is shown for a single jump-page, check or plain button or mixer gain;
+            // matching is by name substring of TypeName.
             if (controlBases.Count == 1
             && (controlBases.FirstOrDefault().TypeName.Contains(typeof(UserJumpPageButton).Name)
             || controlBases.FirstOrDefault().TypeName.Contains(typeof(UserCheckButton).Name)
@@ -1272,7 +1272,7 @@ namespace UserEdit.ViewModels
                 EditCommandCmdVisibility = Visibility.Visible;
                 return;
             }
-            else if (controlBases.Count == 1 && controlBases.FirstOrDefault().TypeName.Contains(typeof(UserCheckButton).Name))
+            else if (controlBases.Count == 1 && controlBases.FirstOrDefault().TypeName.Contains(typeof(UserMixerGain).Name))
             {
                 EditCommandCmdVisibility = Visibility.Visible;
             }
