@@ -93,8 +93,8 @@ namespace quadaNix.UI.Dialogs
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
 
-            // This runs after the constructor has filled the pickers and the XAML has set
-            // SelectedIndex to 0, so it records the opening selections.
+            // This runs after the constructor has filled the pickers and the XAML bindings have
+            // selected the channels of SystemCmd, so it records the opening selections.
             iInChanIndex = cbox_chan_in.SelectedIndex;
             iInChanIndex_2 = cbox_chan_in_2.SelectedIndex;
             iInChanIndex_3 = cbox_chan_in_3.SelectedIndex;
