@@ -52,16 +52,34 @@ namespace quadaNix.GFigure
             return copy;
         }
 
-        protected override void OnPlacementChanged()
+        /// <summary>
+        /// Only the value that changed is written through: the others may not be set on the
+        /// container yet (a new or loaded container takes them from its content one by one).
+        /// </summary>
+        protected override void OnPlacementChanged(string property)
         {
             IUserBase content = Content as IUserBase;
-            if (content != null)
+            if (content == null)
             {
-                content.Pt_X = Pt_X;
-                content.Pt_Y = Pt_Y;
-                content.MWidth = MWidth - 2;
-                content.MHeight = MHeight - 2;
-                content.ZIndex = ZIndex;
+                return;
+            }
+            switch (property)
+            {
+                case nameof(Pt_X):
+                    content.Pt_X = Pt_X;
+                    break;
+                case nameof(Pt_Y):
+                    content.Pt_Y = Pt_Y;
+                    break;
+                case nameof(MWidth):
+                    content.MWidth = MWidth - 2;
+                    break;
+                case nameof(MHeight):
+                    content.MHeight = MHeight - 2;
+                    break;
+                case nameof(ZIndex):
+                    content.ZIndex = ZIndex;
+                    break;
             }
         }
     }

@@ -35,7 +35,7 @@ namespace quadaNix.GFigure.Controls
             set
             {
                 Canvas.SetLeft(this, value);
-                OnPlacementChanged();
+                OnPlacementChanged(nameof(Pt_X));
             }
         }
 
@@ -47,7 +47,7 @@ namespace quadaNix.GFigure.Controls
             set
             {
                 Canvas.SetTop(this, value);
-                OnPlacementChanged();
+                OnPlacementChanged(nameof(Pt_Y));
             }
         }
 
@@ -59,7 +59,7 @@ namespace quadaNix.GFigure.Controls
             set
             {
                 Width = value;
-                OnPlacementChanged();
+                OnPlacementChanged(nameof(MWidth));
             }
         }
 
@@ -71,7 +71,7 @@ namespace quadaNix.GFigure.Controls
             set
             {
                 Height = value;
-                OnPlacementChanged();
+                OnPlacementChanged(nameof(MHeight));
             }
         }
 
@@ -83,7 +83,7 @@ namespace quadaNix.GFigure.Controls
             set
             {
                 Panel.SetZIndex(this, value);
-                OnPlacementChanged();
+                OnPlacementChanged(nameof(ZIndex));
             }
         }
 
@@ -224,9 +224,9 @@ namespace quadaNix.GFigure.Controls
         }
 
         /// <summary>
-        /// Called after the place, size or z-order changed.
+        /// Called after the place, size or z-order changed; property names which one.
         /// </summary>
-        protected virtual void OnPlacementChanged()
+        protected virtual void OnPlacementChanged(string property)
         {
         }
 
