@@ -11,6 +11,10 @@ namespace quadaNix.GFigure
     /// </summary>
     public class UsCtrlContainer : ControlBase
     {
+        private string moduleID;
+        private string ipAddr;
+        private Enum_DSPModuleType dspModuleType;
+
         public UsCtrlContainer()
         {
             Padding = new Thickness(1);
@@ -24,13 +28,53 @@ namespace quadaNix.GFigure
         public Enum_UsType UsType { get; set; }
 
         /// <summary>
-        /// 组件ID of a DSP content.
+        /// 组件ID of a DSP content. With a DSP control (IDSPUserBase) in it, ModuleID, IPAddr and
+        /// DSPModuleType are the control's own, the values the property grid edits and a paste
+        /// gives the copy; a container without one keeps its own.
         /// </summary>
-        public string ModuleID { get; set; }
+        public string ModuleID
+        {
+            get { return Dsp == null ? moduleID : Dsp.ModuelID; }
+            set
+            {
+                moduleID = value;
+                if (Dsp != null)
+                {
+                    Dsp.ModuelID = value;
+                }
+            }
+        }
 
-        public string IPAddr { get; set; }
+        public string IPAddr
+        {
+            get { return Dsp == null ? ipAddr : Dsp.IPAddr; }
+            set
+            {
+                ipAddr = value;
+                if (Dsp != null)
+                {
+                    Dsp.IPAddr = value;
+                }
+            }
+        }
 
-        public Enum_DSPModuleType DSPModuleType { get; set; }
+        public Enum_DSPModuleType DSPModuleType
+        {
+            get { return Dsp == null ? dspModuleType : Dsp.DSPModuleType; }
+            set
+            {
+                dspModuleType = value;
+                if (Dsp != null)
+                {
+                    Dsp.DSPModuleType = value;
+                }
+            }
+        }
+
+        private IDSPUserBase Dsp
+        {
+            get { return Content as IDSPUserBase; }
+        }
 
         /// <summary>
         /// Only the container is copied; the caller puts the new content in.
