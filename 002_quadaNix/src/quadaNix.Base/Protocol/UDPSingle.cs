@@ -58,12 +58,22 @@ namespace quadaNix.Protocol
 
         private void Receive(UdpClient client)
         {
-            try
+            while (true)
             {
-                client.BeginReceive(Recived, client);
-            }
-            catch (ObjectDisposedException)
-            {
+                try
+                {
+                    client.BeginReceive(Recived, client);
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                catch (SocketException ex) when (ex.SocketErrorCode == SocketError.ConnectionReset)
+                {
+                    // Windows reports each earlier datagram that found no listener once, on a
+                    // receive; when one is waiting, the receive fails at once and is started again.
+                }
             }
         }
 
