@@ -494,7 +494,7 @@ namespace UserEdit
 
 		private void Menu_Item_Exit_Click(object sender, RoutedEventArgs e)
 		{
-			Application.Current.Shutdown();
+			Close();
 		}
 
 		private void btn_max_Click(object sender, RoutedEventArgs e)

@@ -1866,8 +1866,10 @@ namespace UserEdit.ViewModels
         {
             bool isReplace = false;
             DrawingHost drawingHost = item.Content as DrawingHost;
-            foreach (UIElement uiElement in drawingHost.DrawingControl.Children)
+            foreach (UIElement child in drawingHost.DrawingControl.Children)
             {
+                // A container's content (LED, mixer or matrix button) holds the address.
+                UIElement uiElement = child is UsCtrlContainer ? (child as UsCtrlContainer).Content as UIElement : child;
                 if (uiElement is IDSPUserBase)
                 {
                     IDSPUserBase dspUserBase = uiElement as IDSPUserBase;
