@@ -1,6 +1,7 @@
 // Stand-in for a networked DSP audio device (mixer, matrix, conference host) as the run-time
 // panel talks to it through quadaNix.Protocol. It answers the protocol on one address from its own
-// state: channels, main mixer, groups, scenes, microphones and the levels computed from them.
+// state: channels, main mixer, video matrix, groups, scenes, microphones and the levels computed
+// from them.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -19,13 +20,14 @@ namespace DeviceSim
     /// channels DSP 299 and output channels DSP 295 ([channel][value]; field 1 gain, 2 mute,
     /// 4 max gain, 5 min gain, 6 phantom power, 9 phase; names are input field 8 and output
     /// field 3, links input field 11 and output field 7), main mixer DSP 296 ([input | output
-    /// &lt;&lt; 8][value]; field 1 on, field 2 gain) and system DSP 297 ([value]; field 1 mute).
+    /// &lt;&lt; 8][value]; field 1 on, field 2 gain), video matrix DSP 298 (addressed as the main
+    /// mixer; field 1 on) and system DSP 297 ([value]; field 1 mute).
     /// A parameter set is reported to the other programs logged in, a channel gain as the step
     /// it made.
     /// </summary>
     public class DspDeviceSim : IDisposable
     {
-        public const int INPUTSOURCE = 299, OUTPUTSOURCE = 295, MAINMIXER = 296, SYSTEM = 297;
+        public const int INPUTSOURCE = 299, OUTPUTSOURCE = 295, MAINMIXER = 296, SYSTEM = 297, VIDEOMIXER = 298;
         public const short FLOOR = -12000, CEILING = 1200;
         public const int CHANNELS = 64, SCENES = 16, LEVELINTERVAL = 200;
 
@@ -55,6 +57,7 @@ namespace DeviceSim
             public Channel[] Outputs = new Channel[CHANNELS];
             public bool[,] Route = new bool[CHANNELS, CHANNELS];
             public short[,] XGain = new short[CHANNELS, CHANNELS];
+            public bool[,] Video = new bool[CHANNELS, CHANNELS];
             public bool SystemMute;
             public uint[] InputGroup = new uint[8];
             public uint[] OutputGroup = new uint[8];
@@ -66,6 +69,7 @@ namespace DeviceSim
                 copy.Outputs = Array.ConvertAll(Outputs, c => c.Clone());
                 copy.Route = (bool[,])Route.Clone();
                 copy.XGain = (short[,])XGain.Clone();
+                copy.Video = (bool[,])Video.Clone();
                 copy.InputGroup = (uint[])InputGroup.Clone();
                 copy.OutputGroup = (uint[])OutputGroup.Clone();
                 return copy;
@@ -282,6 +286,11 @@ namespace DeviceSim
                 }
                 return true;
             }
+            if (dsp == VIDEOMIXER && field == 1 && data[4] < CHANNELS && data[5] < CHANNELS)
+            {
+                Current.Video[data[5], data[4]] = value == 1;
+                return true;
+            }
             if ((dsp != INPUTSOURCE && dsp != OUTPUTSOURCE) || first < 0 || first >= CHANNELS)
             {
                 return false;
@@ -380,6 +389,7 @@ namespace DeviceSim
             setup.mainmixer = Mixer();
             setup.group = Groups();
             Send(to, MsgType.MSG_SETUP, DataPack.ToBytes(setup));
+            Send(to, MsgType.MSG_VIDEOMIXER, DataPack.ToBytes(VideoMixer()));
             Send(to, MsgType.MSG_GROUP, V1 ? DataPack.ToBytes(new tag_group_bd { input_group = Take(Current.InputGroup, 4), output_group = Take(Current.OutputGroup, 4) }) : DataPack.ToBytes(Groups()));
             Send(to, MsgType.MSG_HOSTMIC, DataPack.ToBytes(new tag_hostMicInfo { host_status = HostStatus, chair_vip_mic_no = Mics(ChairMics), open_de_mic_no = Mics(OpenMics) }));
         }
@@ -453,6 +463,22 @@ namespace DeviceSim
                 }
             }
             return mixer;
+        }
+
+        private tag_videoXixer VideoMixer()
+        {
+            tag_videoXixer video = new tag_videoXixer { mixer_mask = mixer_intput_mask.NewArray(CHANNELS) };
+            for (int o = 0; o < CHANNELS; o++)
+            {
+                for (int i = 0; i < CHANNELS; i++)
+                {
+                    if (Current.Video[o, i])
+                    {
+                        video.mixer_mask[o].input_mask[i / 16] |= (ushort)(1 << (i % 16));
+                    }
+                }
+            }
+            return video;
         }
 
         private tag_group Groups()

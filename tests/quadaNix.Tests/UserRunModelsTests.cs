@@ -252,6 +252,37 @@ namespace quadaNix.Tests
         }
 
         [Fact]
+        public void VideoCrosspointsSetOnTheDeviceReachThePanelAndComeBackWithASceneInTheFullStatus()
+        {
+            dsp = new DspDeviceSim(Local, "Hall", 16, 12, false);
+            MsgManager manager = Join();
+            ParamManager param = Models();
+            View(manager);
+            var logins = Collect(h => manager.DevLoginRes += h);
+            var reports = Collect(h => manager.ProcParamSetted += h);
+            var videos = Collect(h => manager.VideoMixerGetted += h);
+            CmdManager.LoginDev(Local);
+            Next(logins);
+            VideoMixer video = MainMixerViewModel.VideoMixerModel(Local);
+            // Another program routes video input 2 to output 5, saves scene 1 and routes it off.
+            Remote(DspDeviceSim.VIDEOMIXER, 1, 2 | 5 << 8, 1);
+            Next(reports);
+            Assert.True(video.MixMatrix[5, 2].Value);
+            CmdManager.SaveSence(Local, 1, string.Empty);
+            Remote(DspDeviceSim.VIDEOMIXER, 1, 2 | 5 << 8, 0);
+            Next(reports);
+            Assert.False(video.MixMatrix[5, 2].Value);
+            CmdManager.LoadSence(Local, 1, string.Empty);
+            CmdManager.GetAllInfoV2(Local);
+            // As the panel's MsgManager_VideoMixerGetted; the echo of each changed crosspoint to
+            // the device reads Application resources, which Mono lacks, so it is held off here.
+            param.IsChangeBySelf = false;
+            param.AnalysisVideoMixer((tag_videoXixer)Next(videos).obj);
+            Assert.True(video.MixMatrix[5, 2].Value);
+            Assert.False(video.MixMatrix[2, 5].Value);
+        }
+
+        [Fact]
         public void ChannelNamesAskedOfTheDeviceReachTheirChannels()
         {
             dsp = new DspDeviceSim(Local, "Hall", 16, 12, true);
