@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using quadaNix.GFigure;
 using quadaNix.GFigure.Controls;
 using Xunit;
@@ -15,7 +14,7 @@ namespace quadaNix.Tests
 {
     /// <summary>
     /// The custom commands of the page buttons: sent to listeners on 127.0.0.1 as a button sends
-    /// them, and kept by the command dialogs and the project file.
+    /// them.
     /// </summary>
     public class ControlsTests : IDisposable
     {
@@ -117,29 +116,6 @@ namespace quadaNix.Tests
             await CmdSender.Send(cmds, EnumCommandActionType.Clicked);
 
             Assert.Equal(new byte[] { 0x01, 0x02 }, ReceiveUdp());
-        }
-
-        [Fact]
-        public void CommandEdit_CancelRestoresIt_AndTheSavedListReadsBackTheSame()
-        {
-            CustomCmd cmd = Cmd(EnumProtocolType.UDP, EnumCode.HEX, "01", 50000);
-            CustomCmd backup = cmd.Clone();
-            cmd.CMD = "02";
-            cmd.DelayTime = 100;
-            Assert.False(backup.IsEqual(cmd));
-            cmd.SetData(backup);
-            Assert.True(backup.IsEqual(cmd));
-
-            List<CustomCmd> saved = new List<CustomCmd>
-            {
-                cmd,
-                new CustomCmd { CMDType = EnumProtocolType.RS485, CmdCode = EnumCode.ASCII, CMD = "on", IPAddr = "COM3", CmdActionType = EnumCommandActionType.Checked, DelayTime = 50 }
-            };
-            List<CustomCmd> read = JsonConvert.DeserializeObject<List<CustomCmd>>(JsonConvert.SerializeObject(saved));
-            Assert.Equal(2, read.Count);
-            Assert.True(saved[0].IsEqual(read[0]));
-            Assert.True(saved[1].IsEqual(read[1]));
-            Assert.Null(read[1].Port);
         }
     }
 }

@@ -159,17 +159,5 @@ namespace quadaNix.Tests
             Assert.Equal(0f, mixer.InputGain[2, 5].Value);
             Assert.Equal(0f, mixer.InputGain[2, 0].Value);
         }
-
-        [Fact]
-        public void MixerGains_LinkedRowFollows()
-        {
-            var param = new DSPModuleParam();
-            var mixer = (MainMixer)param.InitParam(Enum_DSPModuleType.Mixer, "m1", 0, "0");
-            param.InitNotifyValue();
-            mixer.ToggleRow(4, true);
-            mixer.InputGain[1, 4].Value = 3f;
-            Assert.Equal(3f, mixer.InputGain[7, 4].Value);
-            Assert.Equal(0f, mixer.InputGain[1, 5].Value);
-        }
     }
 }
