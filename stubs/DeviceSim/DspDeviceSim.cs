@@ -389,7 +389,7 @@ namespace DeviceSim
             setup.mainmixer = Mixer();
             setup.group = Groups();
             Send(to, MsgType.MSG_SETUP, DataPack.ToBytes(setup));
-            Send(to, MsgType.MSG_VIDEOMIXER, DataPack.ToBytes(VideoMixer()));
+            Send(to, MsgType.MSG_VIDEOMIXER, DataPack.ToBytes(new tag_videoXixer { mixer_mask = Masks(Current.Video) }));
             Send(to, MsgType.MSG_GROUP, V1 ? DataPack.ToBytes(new tag_group_bd { input_group = Take(Current.InputGroup, 4), output_group = Take(Current.OutputGroup, 4) }) : DataPack.ToBytes(Groups()));
             Send(to, MsgType.MSG_HOSTMIC, DataPack.ToBytes(new tag_hostMicInfo { host_status = HostStatus, chair_vip_mic_no = Mics(ChairMics), open_de_mic_no = Mics(OpenMics) }));
         }
@@ -451,34 +451,34 @@ namespace DeviceSim
             tag_mixer mixer = new tag_mixer(0);
             mixer.input_num = CHANNELS;
             mixer.output_num = CHANNELS;
+            mixer.input_mask = Masks(Current.Route);
             for (int o = 0; o < CHANNELS; o++)
             {
                 for (int i = 0; i < CHANNELS; i++)
                 {
-                    if (Current.Route[o, i])
-                    {
-                        mixer.input_mask[o].input_mask[i / 16] |= (ushort)(1 << (i % 16));
-                    }
                     mixer.input_gain[o].input_gain[i] = Current.XGain[o, i];
                 }
             }
             return mixer;
         }
 
-        private tag_videoXixer VideoMixer()
+        /// <summary>
+        /// The routing masks of a matrix [output, input]: input i is bit i % 16 of word i / 16.
+        /// </summary>
+        private static mixer_intput_mask[] Masks(bool[,] route)
         {
-            tag_videoXixer video = new tag_videoXixer { mixer_mask = mixer_intput_mask.NewArray(CHANNELS) };
+            mixer_intput_mask[] masks = mixer_intput_mask.NewArray(CHANNELS);
             for (int o = 0; o < CHANNELS; o++)
             {
                 for (int i = 0; i < CHANNELS; i++)
                 {
-                    if (Current.Video[o, i])
+                    if (route[o, i])
                     {
-                        video.mixer_mask[o].input_mask[i / 16] |= (ushort)(1 << (i % 16));
+                        masks[o].input_mask[i / 16] |= (ushort)(1 << (i % 16));
                     }
                 }
             }
-            return video;
+            return masks;
         }
 
         private tag_group Groups()
