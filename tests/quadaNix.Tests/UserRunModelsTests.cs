@@ -211,6 +211,15 @@ namespace quadaNix.Tests
             Assert.Same(MainMixerViewModel.VideoMixerModel(Local).MixMatrix[1, 2], param.IndexDspParamDic["29801" + (1 * 64 + 2)].Value);
         }
 
+        /// <summary>
+        /// A value not set yet (an unset name) is flattened with its module's values.
+        /// </summary>
+        [Fact]
+        public void UnsetValueIsSortedAsAValue()
+        {
+            Assert.Equal(SyncType.SimpleObj, NotifyData.GetSyncType(new NotifyValue<string>()));
+        }
+
         [Fact]
         public void DeviceSetupFillsTheMixerCrosspointsAndGainsForItsProduct()
         {

@@ -79,13 +79,13 @@ namespace UserRun.Models
                 {
                     if (realOutputNum < quadaNix.Config.DSPParamConfigCollection.DicDSPParamConfig[DevIP].TOTALINPUTNUM)
                     {
-                        // Missing entries are appended at the end, with input indexes continuing
-                        // from realOutputNum.
+                        // Missing entries are appended at the end, each taking the input after
+                        // the row's last entry.
                         for (int i = realOutputNum; i < quadaNix.Config.DSPParamConfigCollection.DicDSPParamConfig[DevIP].TOTALINPUTNUM; i++)
                         {
                             ChanMixer gain = new ChanMixer();
-                            gain.Gain = InputGain[outputIndex, i].Value / 100f;
-                            gain.InputIndex = i;
+                            gain.InputIndex = DicListGain[outputIndex].Count;
+                            gain.Gain = InputGain[outputIndex, gain.InputIndex].Value / 100f;
                             gain.OutputIndex = outputIndex;
                             gain.PropertyChanged += ChanMixer_PropertyChanged;
                             DicListGain[outputIndex].Add(gain);
@@ -113,7 +113,7 @@ namespace UserRun.Models
         public ChanMixer[,] ChanMixers;
         /// <summary>
         /// Prepares the preallocated cell for one input/output pair and stores system.Clone()
-        /// rather than system itself. Each call adds the handler again, so bind a cell once.
+        /// rather than system itself. Binding a cell again (a refresh) keeps one handler.
         /// </summary>
         public ChanMixer BindMixerGain(int inputIndex,int outputIndex, quadaNix.GFigure.Controls.SystemCmd system)
         {
@@ -124,6 +124,7 @@ namespace UserRun.Models
             gain.InputIndex = inputIndex;
             gain.OutputIndex = outputIndex;
             gain.SystemCmd = system.Clone();
+            gain.PropertyChanged -= ChanMixer_PropertyChanged;
             gain.PropertyChanged += ChanMixer_PropertyChanged;
             return gain;
         }
@@ -213,9 +214,9 @@ namespace UserRun.Models
             if(e.PropertyName== MethodBase.GetPropertyNameFromMethod2(()=>(sender as ChanMixer).Gain)){
                 ChanMixer gain = sender as ChanMixer;
                 List<ChanMixer> gains = new List<ChanMixer>();
-                // The target cell comes from SystemCmd (1-based), so the row must be bound before
-                // its Gain changes.
-                gains.Add(ChanMixers[gain.SystemCmd.ChanIndex_Out-1, gain.SystemCmd.ChanIndex_In-1]);
+                // A bound cell's target comes from its SystemCmd (1-based); a row built by
+                // GetCurrentOutputGains has none and writes its own cell.
+                gains.Add(gain.SystemCmd == null ? gain : ChanMixers[gain.SystemCmd.ChanIndex_Out-1, gain.SystemCmd.ChanIndex_In-1]);
                 if (gains != null && gains.Count > 0)
                 {
                     // Exceptions from the write are swallowed. The row then shows its new value
@@ -516,11 +517,12 @@ namespace UserRun.Models
         public ObservableCollection<ChanMixer> GetCurrentOutputGains(int outputIndex)
         {
             ObservableCollection<ChanMixer> listGains = new ObservableCollection<ChanMixer>();
-            for (int i = 0; i < InputGain.GetLength(0); i++)
+            for (int i = 0; i < InputGain.GetLength(1); i++)
             {
                 ChanMixer gain = new ChanMixer();
-                // Integer division drops fractions of a dB: -650 becomes -6.
-                gain.Gain = InputGain[i, outputIndex].Value / 100;
+                // InputGain is indexed [output, input]; dividing by 100f keeps the fraction: -650
+                // gives -6.5.
+                gain.Gain = InputGain[outputIndex, i].Value / 100f;
                 gain.InputIndex = i;
                 gain.OutputIndex = outputIndex;
                 gain.PropertyChanged += Gain_PropertyChanged;
@@ -537,7 +539,7 @@ namespace UserRun.Models
                 ChanMixer gain = sender as ChanMixer;
                 if (gain != null)
                 {
-                    InputGain[gain.InputIndex, gain.OutputIndex].Value = (short)(gain.Gain * 100);
+                    InputGain[gain.OutputIndex, gain.InputIndex].Value = (short)(gain.Gain * 100);
                 }
 
             }

@@ -55,15 +55,15 @@ namespace UserRun.Models
         }
 
         /// <summary>
-        /// Sorts a value for syncing. An INotifyValue holding a string or value type is SimpleObj,
-        /// and NotifyData is ComplexObj. A list is judged by its first element only; null and empty
+        /// Sorts a value for syncing. An INotifyValue holding a string or value type, or nothing yet
+        /// (an unset string), is SimpleObj, and NotifyData is ComplexObj. A list is judged by its first element only; null and empty
         /// lists give None.
         /// </summary>
         public static SyncType GetSyncType(object obj)
         {
             if (obj is INotifyValue)
             {
-                if ((obj as INotifyValue).Value is string ||
+                if ((obj as INotifyValue).Value == null || (obj as INotifyValue).Value is string ||
                     (obj as INotifyValue).Value.GetType().IsValueType)
                 {
                     return SyncType.SimpleObj;

@@ -898,7 +898,7 @@ namespace UserRun.Models
         /// <summary>
         /// 由参数模型值转成发送到设备的字符串命令数据
         /// </summary>
-        public bool GetCommandDataByNotifyValue(INotifyValue nv, out cmd_data cmdData) { return GetCommandDataByNotifyValue(nv, nv.Value, out cmdData); }
+        public bool GetCommandDataByNotifyValue(INotifyValue nv, out cmd_data cmdData) { return GetCommandDataByNotifyValue(nv, null, out cmdData); }
 
         /// <summary>
         /// 根据索引格式转成设备认识的int数组

@@ -1087,7 +1087,7 @@ namespace UserRun.ViewModels
                                                 }
                                             }
 
-                                            userInfo.DevIP = IPAddress.Parse(chan.IPAddr);
+                                            userInfo.DevIP = IPAddress.Parse(chan.IPAddr ?? "0.0.0.0");
                                             userInfo.ChanIndex = chan.InIndex - 1;
                                             userInfo.LinkVisible = System.Windows.Visibility.Collapsed;
                                             userInfo.ChanName = chan.ChanName;
@@ -1344,7 +1344,11 @@ namespace UserRun.ViewModels
                                         drawingHost.mGroupLockCheckBtns.Add((UserCheckButton)jumpBtn);
                                     }
 
+                                    // Removing before adding keeps one handler per button across
+                                    // refreshes.
+                                    jumpBtn.Checked -= this.UserSkipButton_Checked;
                                     jumpBtn.Checked += this.UserSkipButton_Checked;
+                                    jumpBtn.UnChecked -= this.UserSkipButton_UNChecked;
                                     jumpBtn.UnChecked += this.UserSkipButton_UNChecked;
 
                                     btns.Add(jumpBtn);
@@ -1397,9 +1401,15 @@ namespace UserRun.ViewModels
                                             mixerBtn.SetBinding(FigureBase.TitleProperty, valueBind);
 
                                             mixerBtn.ContextMenu = (Application.Current.MainWindow as MainWindow).menu_gainpanel;
+                                            // Removing before adding keeps one handler each
+                                            // across refreshes and buttons sharing the menu.
+                                            mixerBtn.ContextMenuOpening -= this.UserMixerButton_ContextMenuOpening;
                                             mixerBtn.ContextMenuOpening += this.UserMixerButton_ContextMenuOpening;
+                                            mixerBtn.ContextMenu.Opened -= this.MixerButtonMenu_Opened;
                                             mixerBtn.ContextMenu.Opened += this.MixerButtonMenu_Opened;
+                                            mixerBtn.ContextMenu.Closed -= this.MixerButtonMenu_Closed;
                                             mixerBtn.ContextMenu.Closed += this.MixerButtonMenu_Closed;
+                                            mixerBtn.Checked -= this.UserMixerButton_IsCheckedChanged;
                                             mixerBtn.Checked += this.UserMixerButton_IsCheckedChanged;
                                         }
                                     }
@@ -2046,6 +2056,12 @@ namespace UserRun.ViewModels
         /// <param name="ipAddress">the ip address.</param>
         private void GetMatrixTotalInfo(IPAddress ipAddress)
         {
+            // One request is sent per OutIndex over every button in mixBtns, taken here on the UI
+            // thread that fills the list. The range runs from the lowest to the highest InIndex in
+            // that row, gaps included. Example: buttons at InIndex 0, 2 and 5 with OutIndex 3 send
+            // "group-0-5#3". MsgManager_GetMixGain parses the reply, using that OutIndex as the
+            // first InputGain index.
+            var mixerGroups = this.mixBtns.GroupBy(p => p.OutIndex).ToList();
             Task.Run(() =>
             {
                 // The work runs on a pool thread. It waits 2 seconds after the status has been
@@ -2053,12 +2069,6 @@ namespace UserRun.ViewModels
                 // at a time. This thread must not touch UI objects.
                 Thread.Sleep(2000);
 
-                // One request is sent per OutIndex over every button in mixBtns. The range runs
-                // from the lowest to the highest InIndex in that row, gaps included. Example:
-                // buttons at InIndex 0, 2 and 5 with OutIndex 3 send "group-0-5#3".
-                // MsgManager_GetMixGain parses the reply, using that OutIndex as the first
-                // InputGain index.
-                var mixerGroups = this.mixBtns.GroupBy(p => p.OutIndex).ToList();
                 foreach (var maskInfo in mixerGroups)
                 {
                     var infos = maskInfo.OrderBy(p => p.InIndex).ToList();
@@ -2127,10 +2137,12 @@ namespace UserRun.ViewModels
                     JObject obj = JObject.Parse(sender.ToString());
                     if (obj != null)
                     {
-                        // Visible pages, collected addresses and preset combos are reset before
-                        // the new document is read, so they describe only the document being
-                        // opened.
+                        // Pages, mixer buttons, collected addresses and preset combos are reset
+                        // before the new document is read, so they describe only the document
+                        // being opened.
                         this.DocPane.Children.Clear();
+                        this.ListDoc.Clear();
+                        this.mixBtns.Clear();
                         this.iPAddrs.Clear();
                         this.comboBoxList.Clear();
                         // "Root" holds one entry per page, and each page must have a "Ctrls"
