@@ -58,9 +58,7 @@ namespace quadaNix.UI
 
             set
             {
-                // This compares the incoming raw value with the stored value, which is already
-                // scaled. Sending the same raw value twice can therefore still count as a change.
-                if (mCPU != value)
+                if (mCPU != (float)Math.Round(value / 0.7f, 1))
                 {
                     // Raw load is scaled by 1/0.7 and rounded to one decimal place. For example, a
                     // raw 35 is stored as 50.0, and a raw 70 is stored as 100.0.

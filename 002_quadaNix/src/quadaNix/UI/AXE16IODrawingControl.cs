@@ -45,7 +45,7 @@ namespace quadaNix.UI
             }
             set
             {
-                if (cpuRate!=value)
+                if (cpuRate!=(float)Math.Round(value / 0.7f, 1))
                 {
                     // The stored figure is the incoming value divided by 0.7 and rounded to one
                     // decimal. For example, 35 becomes 50 and 0.42 becomes 0.6.
@@ -107,7 +107,7 @@ namespace quadaNix.UI
                         {
                             //UI设计
                             var data = new ComponentMenu();
-                            data.Name = @"Dante输出";
+                            data.Name = @"Dante Input";
                             data.AnalogOutNum = 8;
                             data.TParams = data.AnalogOutNum.ToString();
                             data.USType = Enum_ComponentType.DSP;

@@ -223,18 +223,19 @@ namespace quadaNix.UI
                     dspModule.ModuleType == Enum_DSPModuleType.DanteOutput ||
                     dspModule.ModuleType == Enum_DSPModuleType.USBOutput)
                 {
-                    source = iDevice.Cards.ListCards.Where(c => c.CardDir == Enum_CardDir.OUT && c.CardDir == Enum_CardDir.BOTH);
+                    source = iDevice.Cards.ListCards.Where(c => c.CardDir == Enum_CardDir.OUT || c.CardDir == Enum_CardDir.BOTH);
                 }
 
-                // The block's Y is 40 plus the heights of the cards before it in ListCards with
-                // the same direction, e.g. earlier cards with 4 and 2 pins give 40 + 80 + 60 =
-                // 180. If the card is not found, the block stays where createCardUI put it.
+                // The block keeps its column's X; its Y is 40 plus the heights of the cards before
+                // it in ListCards with the same direction, e.g. earlier cards with 4 and 2 pins
+                // give 40 + 80 + 60 = 180. If the card is not found, the block stays where
+                // createCardUI put it.
                 int curPosY = 40;
                 foreach (DSPCard card in source)
                 {
                     if (card.Equals(e.DSPCard))
                     {
-                        dspModule.MoveTo(new Point(20, curPosY));
+                        dspModule.MoveTo(new Point(dspModule.Pt_X, curPosY));
                         break;
                     }
                     else
@@ -448,7 +449,7 @@ namespace quadaNix.UI
                     Point p2 = new Point(20, lInitoStartYPosition);
                     string id2 = Lib.NewGuid16();
                     dspModules.Add(createFixedTrackDSPModuleControl(usbInputComponent, p2,
-                        CommonLanguageLib.GetLang(3974), id2, description, (int)this.ID, tagID));
+                        CommonLanguageLib.GetLang(3942), id2, description, (int)this.ID, tagID));
                     this.mCurrentDragModule = dspModules[0];
                     this.mCurrentDragModule.IsShowTitle = true;
                     this.mCurrentDragModule.CanRemove = false;
@@ -469,7 +470,7 @@ namespace quadaNix.UI
                     Point p3 = new Point(x3, rInitoStartYPosition);
                     string id3 = Lib.NewGuid16();
                     dspModules.Add(createFixedTrackDSPModuleControl(usbOutputComponent, p3,
-                        CommonLanguageLib.GetLang(3942), id3, description, (int)this.ID, tagID));
+                        CommonLanguageLib.GetLang(3974), id3, description, (int)this.ID, tagID));
                     // Index 1 is the USB output, added after the input.
                     this.mCurrentDragModule = dspModules[1];
                     this.mCurrentDragModule.IsShowTitle = true;
