@@ -19,6 +19,7 @@ namespace quadaNix.UI.Dialogs
         private int iOutChanIndex_3;
         private int iInChanIndex_4;
         private int iOutChanIndex_4;
+        private bool? bMoreChanIndex;
         private EnumSystemCmdype stype;
 
         public wnd_editUserGainCommand(EnumSystemCmdype control_type = EnumSystemCmdype.MATRIX)
@@ -85,9 +86,16 @@ namespace quadaNix.UI.Dialogs
 
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Unloaded fires however the window closes, so a cancelled edit also marks the project
-            // as needing a save.
-            UserEdit.CommonData.CMainWindowViewModel.NeedSave = true;
+            // Unloaded fires however the window closes, so the project is marked as needing a save
+            // only when a selection or the crosspoints check differs from what Loaded recorded.
+            if (iInChanIndex != cbox_chan_in.SelectedIndex || iInChanIndex_2 != cbox_chan_in_2.SelectedIndex
+                || iInChanIndex_3 != cbox_chan_in_3.SelectedIndex || iInChanIndex_4 != cbox_chan_in_4.SelectedIndex
+                || iOutChanIndex != cbox_chan_out.SelectedIndex || iOutChanIndex_2 != cbox_chan_out_2.SelectedIndex
+                || iOutChanIndex_3 != cbox_chan_out_3.SelectedIndex || iOutChanIndex_4 != cbox_chan_out_4.SelectedIndex
+                || bMoreChanIndex != chk_moreChanIndex.IsChecked)
+            {
+                UserEdit.CommonData.CMainWindowViewModel.NeedSave = true;
+            }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -104,6 +112,7 @@ namespace quadaNix.UI.Dialogs
             iOutChanIndex_2 = cbox_chan_out_2.SelectedIndex;
             iOutChanIndex_3 = cbox_chan_out_3.SelectedIndex;
             iOutChanIndex_4 = cbox_chan_out_4.SelectedIndex;
+            bMoreChanIndex = chk_moreChanIndex.IsChecked;
         }
 
         private void btn_ok_Click(object sender, RoutedEventArgs e)

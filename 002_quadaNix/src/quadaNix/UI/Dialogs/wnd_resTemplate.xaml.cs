@@ -220,8 +220,8 @@ namespace quadaNix.UI.Dialogs
         public Enum_TemplateApplyMode ApplyMode;
 
         /// <summary>
-        /// Writes the full local template list as JSON; any write or serialize error is swallowed
-        /// and the list stays in memory only.
+        /// Writes the full local template list as JSON; a write or serialize error is shown, and the
+        /// list stays in memory only.
         /// </summary>
         private void SaveTemplate()
         {
@@ -231,9 +231,11 @@ namespace quadaNix.UI.Dialogs
                 if(!string.IsNullOrEmpty(json))
                    File.WriteAllText(ConfigBase.TemplateConfigFileName, json);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                var dialog = new PopupWindow();
+                dialog.Owner = this;
+                dialog.ShowMessage(ex.Message, EnumButtonStyle.OK, EnumWndMessageType.ERROR);
             }
            
         }

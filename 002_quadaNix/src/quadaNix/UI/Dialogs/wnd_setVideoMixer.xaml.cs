@@ -39,8 +39,8 @@ namespace quadaNix.UI.Dialogs
 
         private void btn_ok_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // A non-numeric input or output count throws here and is swallowed, leaving the dialog
-            // open with no message.
+            // A non-numeric input or output count throws here; the error is shown and the dialog
+            // stays open.
             try
             {
                 this.ReInputNum = Int32.Parse(cbox_input.Text.Trim());
@@ -73,9 +73,11 @@ namespace quadaNix.UI.Dialogs
                     dialog.ShowMessage(text, EnumButtonStyle.OK, EnumWndMessageType.ERROR);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                var dialog = new PopupWindow();
+                dialog.Owner = this;
+                dialog.ShowMessage(ex.Message, EnumButtonStyle.OK, EnumWndMessageType.ERROR);
             }
         }
 
