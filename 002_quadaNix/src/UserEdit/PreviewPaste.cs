@@ -94,6 +94,10 @@ namespace UserEdit
                     if (markers != null)
                     {
                         List<IFigure> newObjects = new List<IFigure>();
+                        // The paste takes the markers over, so a later MouseMove, MouseUp or
+                        // Stopping leaves them where they were dropped.
+                        List<Rectangle> pasteMarkers = markers;
+                        markers = null;
 
                         // Clears the selection before any copy exists, so only the pasted controls
                         // end up selected.
@@ -113,7 +117,7 @@ namespace UserEdit
                                 // Read once, before any copy is added, so copies added in this
                                 // loop do not change the empty-drawing test below.
                                 int oldFigureCount = CommonData.MCurrentDrawingHost.CurrentDrawing.Figures.Count;
-                                foreach (Rectangle rectangle in this.markers)
+                                foreach (Rectangle rectangle in pasteMarkers)
                                 {
                                     string newAlias = null;
                                     // Render priority, synchronous. The marker's position and the
@@ -615,7 +619,7 @@ namespace UserEdit
                             {
                                 // Runs after the background task finishes, whether or not it
                                 // faulted. The previews are therefore always removed and the
-                                // default behavior restored.
+                                // default behavior restored; a fault is then shown.
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     if (newObjects.Count > 0)
@@ -627,12 +631,16 @@ namespace UserEdit
                                     Drawing.RaiseSelectionChanged(newObjects);
                                     // Removes the previews from the canvas only after all copies
                                     // exist.
-                                    this.markers.ForEach(c => ParentCanvas.Children.Remove(c));
-                                    this.markers.Clear();
+                                    pasteMarkers.ForEach(c => ParentCanvas.Children.Remove(c));
+                                    pasteMarkers.Clear();
                                     this.startPoint = new Point(0, 0);
                                     // Hands the drawing back to the default edit behavior once the
                                     // paste completes.
                                     CommonData.SetUserEditDefaultBehavior(Drawing);
+                                    if (task.IsFaulted)
+                                    {
+                                        MessageBox.Show(task.Exception.InnerException.Message);
+                                    }
                                 });
                             });
 
