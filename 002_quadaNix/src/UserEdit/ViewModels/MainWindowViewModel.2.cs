@@ -587,14 +587,14 @@ namespace UserEdit.ViewModels {
             {
                 return;
             }
-            // The pane update runs off the UI thread. Both helpers below marshal each collection
-            // change back through Dispatcher.Invoke, and the lock keeps two updates from
-            // interleaving.
-            Task.Run(() =>
+            // The pane update is queued on the UI thread, after the change that raised it. The
+            // lock it takes there is the one saving takes on the same thread, so neither waits on
+            // the other, and the helpers' Dispatcher.Invoke calls run in place.
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 HandleDocPaneChildCollectionUpdate(sender);
             }
-                );
+                ));
         }
         private void HandleDocPaneChildCollectionUpdate(object a)
         {
@@ -659,9 +659,9 @@ namespace UserEdit.ViewModels {
                 else
                 {
                     // Drops menus whose page is gone, and drops extra menus when a title appears
-                    // more than once. Removing inside the loop shifts later entries down, so one
-                    // following item can go unchecked in a pass.
-                    for (int i = 0; i < _layerPages.Count; i++)
+                    // more than once. The loop runs from the end, so a removal shifts no entry
+                    // still to be checked.
+                    for (int i = _layerPages.Count - 1; i >= 0; i--)
                     {
                         var page = _layerPages[i];
                         var doc = pane1.Children.FirstOrDefault(item => item.Title == page.Name);
@@ -697,9 +697,9 @@ namespace UserEdit.ViewModels {
         {
             #region  非聚合情况判断
             var list = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
-            // The command editor menu shows only for a single page-skip, skip-button or rectangle
-            // control, matched by type name.
-            if (list.Count == 1 && (list.FirstOrDefault().TypeName.Contains("UserSkipPage") || list.FirstOrDefault().TypeName.Contains("UserSkipButton") || list.FirstOrDefault().TypeName.Contains("RectDrawing")))
+            // The command editor menu shows only for a single button, check button or volume
+            // button, the types EditCommandCmdExecute edits, matched by type name.
+            if (list.Count == 1 && (list.FirstOrDefault().TypeName.Contains("UserButton") || list.FirstOrDefault().TypeName.Contains("UserCheckButton") || list.FirstOrDefault().TypeName.Contains("UserVolumeButton")))
             {
                 EditCommandCmdVisibility = Visibility.Visible;
             }
@@ -1412,7 +1412,7 @@ namespace UserEdit.ViewModels {
             bool needParse = true;
             // Runs on the UI thread at Render priority, so the save prompt and the rebuild of
             // every page happen there even when a non-UI thread calls this. The returned flag is
-            // false only when the user picks Cancel.
+            // false when the user picks Cancel or the save asked for does not go through.
             await System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (NeedSave)
@@ -1424,8 +1424,8 @@ namespace UserEdit.ViewModels {
                     {
                         case EnumDialogResult.YES:
                             // YES saves through the Save As dialog even when a path is known. If
-                            // that dialog is dismissed, loading goes ahead anyway.
-                            FileSaveAs();
+                            // that save does not go through, the current project stays.
+                            needParse = ExportProject();
                             break;
                         case EnumDialogResult.NO:
                             
@@ -1537,7 +1537,7 @@ namespace UserEdit.ViewModels {
                 Type type = asm.GetType(aassemblyType);
                 if (type == null)
                 {
-                    return;
+                    continue;
                 }
 
 
@@ -1562,7 +1562,7 @@ namespace UserEdit.ViewModels {
                     if (ctrl["ThumbBackGroudImage"].ToString().Contains("ImageContext"))
                     {
                         ctrl["ThumbBackGroudImage"] = "";
-                        isSetBkImage = true;
+                        isSetMixerBkImage = true;
                     }
                 }
                 if (ctrl["MixerBackGroudImage"] != null)
@@ -1576,13 +1576,12 @@ namespace UserEdit.ViewModels {
 
                 // Deserializes into the type named by AassemblyType, looked up in the first loaded
                 // assembly whose name contains "quadaNix.GFigure". If that type is unknown or the
-                // result is null, the method returns and the rest of the page's controls are
-                // skipped.
+                // result is null, that control is skipped and the rest of the page still loads.
                 object deserializeObject = JsonConvert.DeserializeObject(ctrl.ToString(), type);
 
                 if (deserializeObject == null)
                 {
-                    return;
+                    continue;
                 }
 
                 if (deserializeObject is ControlBase && isSetBkImage)
@@ -1722,9 +1721,10 @@ namespace UserEdit.ViewModels {
                 if (!CommonData.DicDSPModuleParam.ContainsKey(mInstance.ModuelID))
                 {
                     quadaNix.GFigure.Models.DSPModuleParam paramModule = new quadaNix.GFigure.Models.DSPModuleParam();
-                    // IPAddress.Parse throws on a null or malformed IPAddr. That exception leaves
-                    // the page load here.
-                    paramModule.DevIP = IPAddress.Parse(mInstance.IPAddr);
+                    // A null or malformed IPAddr leaves DevIP null.
+                    IPAddress devIP;
+                    IPAddress.TryParse(mInstance.IPAddr, out devIP);
+                    paramModule.DevIP = devIP;
 
                     quadaNix.GFigure.Models.BaseParam matrixParam;
                     switch (mInstance.DSPModuleType)

@@ -437,28 +437,28 @@ namespace UserEdit.ViewModels
         {
             get
             {
-                return new DelegateCommand(this.BringToFront);
+                return new DelegateCommand(this.BringForward);
             }
         }
         public System.Windows.Input.ICommand SendToBackCmd
         {
             get
             {
-                return new DelegateCommand(this.SendToBack);
+                return new DelegateCommand(this.SendBackward);
             }
         }
         public System.Windows.Input.ICommand BringForwardCmd
         {
             get
             {
-                return new DelegateCommand(this.BringForward);
+                return new DelegateCommand(this.BringToFront);
             }
         }
         public System.Windows.Input.ICommand SendBackwardCmd
         {
             get
             {
-                return new DelegateCommand(this.SendBackward);
+                return new DelegateCommand(this.SendToBack);
             }
         }
         public System.Windows.Input.ICommand GroupCmd
@@ -691,6 +691,7 @@ namespace UserEdit.ViewModels
             MsgManager.DocOpened -= this.MsgManager_DocOpened;
             MsgManager.ResizeBoxMenuOpened -= this.ResizeBox_MenuOpened;
             LayoutContent.PropertyVisibilityChanged -= PropertyDocs_PropertyVisibilityChanged;
+            PresetEditor.ValueChangedEvent -= ActionManagerCollectionOnChange;
         }
 
         /// <summary>
@@ -836,10 +837,9 @@ namespace UserEdit.ViewModels
             List<ControlBase> modules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
             if (modules.Count > 1)
             {
-                // The target edge is the right edge of the module whose Pt_X is largest, not the
-                // largest right edge overall. Example: A at X 0, 300 wide, and B at X 100, 50
-                // wide, give an edge of 150, so A moves to -150.
-                var right = modules.Max(x => x.Pt_X) + modules.First(a => a.Pt_X == modules.Max(x => x.Pt_X)).ActualWidth;
+                // The target edge is the largest right edge. Example: A at X 0, 300 wide, and B at
+                // X 100, 50 wide, give an edge of 300, so B moves to 250.
+                var right = modules.Max(x => x.Pt_X + x.ActualWidth);
                 List<Point> alignOffsets = new List<Point>();
                 foreach (ControlBase module in modules)
                 {
@@ -882,9 +882,9 @@ namespace UserEdit.ViewModels
             List<ControlBase> modules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
             if (modules.Count > 1)
             {
-                // The bottom edge comes from the module whose Pt_Y is largest, the same rule as
-                // the right-edge case along X.
-                var bottom = modules.Max(x => x.Pt_Y) + modules.First(a => a.Pt_Y == modules.Max(x => x.Pt_Y)).ActualHeight;
+                // The bottom edge is the largest bottom edge, the same rule as the right-edge
+                // case along X.
+                var bottom = modules.Max(x => x.Pt_Y + x.ActualHeight);
                 List<Point> alignOffsets = new List<Point>();
                 foreach (ControlBase module in modules)
                 {
@@ -2131,7 +2131,15 @@ namespace UserEdit.ViewModels
             // Text that is not Base64 is taken as plain JSON.
             if (Lib.IsBase64(jsonData))
             {
-                jsonData = ZipHelper.Decompress(jsonData);
+                try
+                {
+                    jsonData = ZipHelper.Decompress(jsonData);
+                }
+                catch (Exception e)
+                {
+                    System.Windows.MessageBox.Show(e.Message);
+                    return;
+                }
             }
             bool isOpened = await OpenProjectAsync(jsonData);
             if (isOpened)
@@ -2144,8 +2152,8 @@ namespace UserEdit.ViewModels
         #region 保存 FileSave
         /// <summary>
         /// Opens the project only after any pending changes are resolved. YES saves through the
-        /// Save As dialog and NO discards. CANCEL returns false and leaves the current project as
-        /// it was.
+        /// Save As dialog and NO discards. CANCEL, a YES whose save does not go through, or a
+        /// project that fails to load returns false and leaves SavedPath as it was.
         /// </summary>
         private async Task<bool> OpenProjectAsync(object sender)
         {
@@ -2163,9 +2171,9 @@ namespace UserEdit.ViewModels
                     {
                         case (EnumDialogResult.YES):
                             {
-                                // The open continues whether or not the save went through, for
-                                // example when the dialog is cancelled.
-                                ExportProject();
+                                // The open goes on only if the save went through, so a
+                                // cancelled dialog keeps the current project.
+                                canOpen = ExportProject();
                                 break;
                             }
                         case (EnumDialogResult.NO):
@@ -2181,7 +2189,15 @@ namespace UserEdit.ViewModels
                 }
                 if (canOpen)
                 {
-                    OpenProject(sender);
+                    try
+                    {
+                        OpenProject(sender);
+                    }
+                    catch (Exception e)
+                    {
+                        System.Windows.MessageBox.Show(e.Message);
+                        canOpen = false;
+                    }
                 }
             }), System.Windows.Threading.DispatcherPriority.Render);
             // Callers set SavedPath and clear NeedSave only when this is true.
@@ -2346,8 +2362,13 @@ namespace UserEdit.ViewModels
             {
                 return;
             }
+            foreach (LayoutDocument item in ListDoc)
+            {
+                (item.Content as DrawingHost).Dispose();
+            }
             DocPane.Children.Clear();
             ListDoc.Clear();
+            this._LayerPages.Clear();
             // Clearing here lets CreateDspGlobalParam build fresh models for module IDs that also
             // appeared in the old project.
             CommonData.DicDSPModuleParam.Clear();
@@ -2417,9 +2438,8 @@ namespace UserEdit.ViewModels
 
                 if (type1 == null)
                 {
-                    // An unknown type name ends loading of this page's remaining controls. The
-                    // undo history clear at the end is then also skipped.
-                    return;
+                    // A control of an unknown type is skipped; the rest of the page still loads.
+                    continue;
                 }
 
                 bool isSetBgImg = false;
@@ -2454,7 +2474,7 @@ namespace UserEdit.ViewModels
                         isSetCheckedBgImg = true;
                     }
                 }
-                if (jToken["CheckedBackground"] != null && jToken["CheckedBackground"]["Color"] != null)
+                if (jToken["CheckedBackground"] is JObject && jToken["CheckedBackground"]["Color"] != null)
                 {
                     if (jToken["CheckedBackground"]["Color"].ToString().Contains("Image"))
                     {
@@ -2474,8 +2494,8 @@ namespace UserEdit.ViewModels
                 object ctrl = JsonConvert.DeserializeObject(jToken.ToString(), type1);
                 if (ctrl == null)
                 {
-                    // A null result also stops loading the rest of this page.
-                    return;
+                    // A null result is skipped too.
+                    continue;
                 }
 
                 // Rebuilding works only after deserialization, because the image property is read
@@ -2625,9 +2645,10 @@ namespace UserEdit.ViewModels
                 {
                     //新建InitPage对应的数据模型
                     DSPModuleParam dspParam = new DSPModuleParam();
-                    // IPAddress.Parse throws on a null or malformed address, and that aborts the
-                    // load.
-                    dspParam.DevIP = System.Net.IPAddress.Parse(dspUserBase.IPAddr);
+                    // A null or malformed address leaves DevIP null.
+                    System.Net.IPAddress devIP;
+                    System.Net.IPAddress.TryParse(dspUserBase.IPAddr, out devIP);
+                    dspParam.DevIP = devIP;
                     BaseParam bp;
                     switch (dspUserBase.DSPModuleType)
                     {
