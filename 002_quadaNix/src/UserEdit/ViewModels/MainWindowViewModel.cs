@@ -437,28 +437,28 @@ namespace UserEdit.ViewModels
         {
             get
             {
-                return new DelegateCommand(this.BringForward);
+                return new DelegateCommand(this.BringToFront);
             }
         }
         public System.Windows.Input.ICommand SendToBackCmd
         {
             get
             {
-                return new DelegateCommand(this.SendBackward);
+                return new DelegateCommand(this.SendToBack);
             }
         }
         public System.Windows.Input.ICommand BringForwardCmd
         {
             get
             {
-                return new DelegateCommand(this.BringToFront);
+                return new DelegateCommand(this.BringForward);
             }
         }
         public System.Windows.Input.ICommand SendBackwardCmd
         {
             get
             {
-                return new DelegateCommand(this.SendToBack);
+                return new DelegateCommand(this.SendBackward);
             }
         }
         public System.Windows.Input.ICommand GroupCmd
@@ -1087,7 +1087,7 @@ namespace UserEdit.ViewModels
         #endregion
 
         #region Order relative complete
-        private void BringToFront()
+        private void BringForward()
         {
             List<ControlBase> modules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
             if (modules.Any())
@@ -1103,7 +1103,7 @@ namespace UserEdit.ViewModels
             }
         }
 
-        private void SendToBack()
+        private void SendBackward()
         {
             List<ControlBase> modules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
             if (modules.Any())
@@ -1120,7 +1120,7 @@ namespace UserEdit.ViewModels
             }
         }
 
-        private void BringForward()
+        private void BringToFront()
         {
             List<ControlBase> modules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
             List<ControlBase> unSelectedModules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetUnSelectedModule();
@@ -1142,7 +1142,7 @@ namespace UserEdit.ViewModels
 
         }
 
-        private void SendBackward()
+        private void SendToBack()
         {
             List<ControlBase> modules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
             List<ControlBase> unSelectedModules = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetUnSelectedModule();
@@ -1815,8 +1815,9 @@ namespace UserEdit.ViewModels
             if (wnd.ShowDialog().Value)
             {
                 var replaceCount = 0;
-                // An index at or past the last page's position replaces on every visible page. A
-                // lower index replaces on that single page, even if it is hidden.
+                // The dialog adds its all-pages entry to keyValuePairs after the pages, so Count - 1
+                // is that entry and replaces on every visible page. A page's index replaces on that
+                // single page, even if it is hidden.
                 if (wnd.ReplacePageIndex >= keyValuePairs.Count - 1)
                 {
                     foreach (var item in ListDoc)
@@ -2152,8 +2153,9 @@ namespace UserEdit.ViewModels
         #region 保存 FileSave
         /// <summary>
         /// Opens the project only after any pending changes are resolved. YES saves through the
-        /// Save As dialog and NO discards. CANCEL, a YES whose save does not go through, or a
-        /// project that fails to load returns false and leaves SavedPath as it was.
+        /// Save As dialog and NO discards. CANCEL or a YES whose save does not go through returns
+        /// false and leaves SavedPath as it was; a project that fails to load returns false and
+        /// clears it.
         /// </summary>
         private async Task<bool> OpenProjectAsync(object sender)
         {
@@ -2197,6 +2199,9 @@ namespace UserEdit.ViewModels
                     {
                         System.Windows.MessageBox.Show(e.Message);
                         canOpen = false;
+                        // The pages may be partly replaced, so a later save asks for a path
+                        // rather than writing over the file last opened or saved.
+                        SavedPath = null;
                     }
                 }
             }), System.Windows.Threading.DispatcherPriority.Render);
@@ -2361,10 +2366,6 @@ namespace UserEdit.ViewModels
             if (jObject == null)
             {
                 return;
-            }
-            foreach (LayoutDocument item in ListDoc)
-            {
-                (item.Content as DrawingHost).Dispose();
             }
             DocPane.Children.Clear();
             ListDoc.Clear();
