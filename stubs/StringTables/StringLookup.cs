@@ -6,7 +6,7 @@ namespace StringTables
 {
     public static class StringLookup
     {
-        public static string Ga85VHgjMN(int id)
+        public static string GetString(int id)
         {
             return "pack://application:,,,/StringTables;component/Blank.xaml";
         }

@@ -16,23 +16,23 @@ namespace AppLauncher
             app.Resources.MergedDictionaries.Clear();
             string[] resourceDictionaries = new string[]
             {
-                StringLookup.Ga85VHgjMN(604),
-                StringLookup.Ga85VHgjMN(770),
-                StringLookup.Ga85VHgjMN(944),
-                StringLookup.Ga85VHgjMN(1138),
-                StringLookup.Ga85VHgjMN(1330),
-                StringLookup.Ga85VHgjMN(1484),
-                StringLookup.Ga85VHgjMN(1638),
-                StringLookup.Ga85VHgjMN(1818),
-                StringLookup.Ga85VHgjMN(1986)
+                StringLookup.GetString(604),
+                StringLookup.GetString(770),
+                StringLookup.GetString(944),
+                StringLookup.GetString(1138),
+                StringLookup.GetString(1330),
+                StringLookup.GetString(1484),
+                StringLookup.GetString(1638),
+                StringLookup.GetString(1818),
+                StringLookup.GetString(1986)
             };
-            foreach (string text in resourceDictionaries)
+            foreach (string source in resourceDictionaries)
             {
                 // Merge order matters: for a duplicate key, a later dictionary takes precedence
                 // over an earlier one.
                 app.Resources.MergedDictionaries.Add(new ResourceDictionary
                 {
-                    Source = new Uri(text, UriKind.Absolute)
+                    Source = new Uri(source, UriKind.Absolute)
                 });
             }
             // With no arguments the window gets an empty string, never null.
