@@ -30,7 +30,7 @@ namespace UserRun
           command_id = 8;
           // One request per input channel, numbered from 0; the count must be stored for this
           // address first, or the dictionary lookup throws.
-          for (var i = 0; i < (int)DSPParamConfigCollection.DicDSPParamConfig[ipaddr].TOTALINPUTNUM; i++)
+          for (var i = 0; i < DSPParamConfigCollection.DicDSPParamConfig[ipaddr].TOTALINPUTNUM; i++)
           {
             MsgData msg = new MsgData();
             msg.messageType = MsgType.MSG_SET_DEVPARAM_RES;
@@ -44,7 +44,7 @@ namespace UserRun
         case 1:
           command_id = 3;
           cpu_idx = 295;
-          for (var i = 0; i < (int)DSPParamConfigCollection.DicDSPParamConfig[ipaddr].TOTALOUTPUTNUM; i++)
+          for (var i = 0; i < DSPParamConfigCollection.DicDSPParamConfig[ipaddr].TOTALOUTPUTNUM; i++)
           {
             MsgData msg = new MsgData();
             msg.messageType = MsgType.MSG_SET_DEVPARAM_RES;

@@ -2147,8 +2147,8 @@ namespace UserRun.ViewModels
                         this.comboBoxList.Clear();
                         // "Root" holds one entry per page, and each page must have a "Ctrls"
                         // array. A page without "Title" is named "DeviceList".
-                        IEnumerable<JToken> src1Docs = obj["Root"].Select(p => p);
-                        foreach (var jdoc in src1Docs)
+                        IEnumerable<JToken> docs = obj["Root"].Select(p => p);
+                        foreach (var jdoc in docs)
                         {
                             var docView = this.AddSystemDiagramDoc(jdoc["Title"] == null ? "DeviceList" : jdoc["Title"].ToString());
 
@@ -2173,11 +2173,11 @@ namespace UserRun.ViewModels
 
                             if (jdoc["Bkground"] != null && !string.IsNullOrEmpty(jdoc["Bkground"].ToString()))
                             {
-                                BrushConverter filter = new BrushConverter();
-                                drawingHost.DrawingControl.Bkground = (Brush)filter.ConvertFromString(jdoc["Bkground"].ToString());
+                                BrushConverter converter = new BrushConverter();
+                                drawingHost.DrawingControl.Bkground = (Brush)converter.ConvertFromString(jdoc["Bkground"].ToString());
                             }
 
-                            this.JsonAnalysis(ctrls, drawingHost, src1Docs);
+                            this.JsonAnalysis(ctrls, drawingHost, docs);
                         }
 
                         // The address list is published, and controls are enabled, only after all
@@ -2195,8 +2195,8 @@ namespace UserRun.ViewModels
         /// </summary>
         /// <param name="src">The controls.</param>
         /// <param name="drawingHost">The drawingHost.</param>
-        /// <param name="src1Docs">The src 1 docs.</param>
-        private void JsonAnalysis(IEnumerable<JToken> src, DrawingHost drawingHost, IEnumerable<JToken> src1Docs)
+        /// <param name="docs">The pages of the project.</param>
+        private void JsonAnalysis(IEnumerable<JToken> src, DrawingHost drawingHost, IEnumerable<JToken> docs)
         {
             if (src == null)
             {
@@ -2211,8 +2211,8 @@ namespace UserRun.ViewModels
                 // name contains "UserControls". An unknown type, or a null result from
                 // deserialising, stops loading the rest of this page, including the
                 // ActionManager.Clear at the end.
-                Assembly asly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name.Contains("UserControls"));
-                Type myType = asly.GetType(nameControl);
+                Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name.Contains("UserControls"));
+                Type myType = assembly.GetType(nameControl);
                 if (myType == null)
                 {
                     return;
@@ -2608,11 +2608,11 @@ namespace UserRun.ViewModels
                     // the first login below.
                     if (mainModelLogined.IsLogined) //已经连接  
                     {
-                        var isLocalParam = ParamManagerCollection.DicParamManager[e.IP];
+                        var localParam = ParamManagerCollection.DicParamManager[e.IP];
 
                         tag_setup tagSetup = new tag_setup(0);
                         tagSetup.mainmixer.input_mask = masks;
-                        isLocalParam.AnalysisTop(e.IP, tagSetup);
+                        localParam.AnalysisTop(e.IP, tagSetup);
                         if (isv1)
                         {
                             this.UpdateStatusV1(e);
@@ -3115,15 +3115,15 @@ namespace UserRun.ViewModels
                 var mainModelLogined = CommonData.DicMainViewModels[e.IP];
                 if (this.iPSence.ContainsKey(e.IP))
                 {
-                    this.iPSence[e.IP] = (int)info.current_scene;
+                    this.iPSence[e.IP] = info.current_scene;
                 }
                 else
                 {
-                    this.iPSence.Add(e.IP, (int)info.current_scene);
+                    this.iPSence.Add(e.IP, info.current_scene);
                 }
 
-                var isLocalParam = ParamManagerCollection.DicParamManager[e.IP];
-                isLocalParam.IsChangeBySelf = false;
+                var localParam = ParamManagerCollection.DicParamManager[e.IP];
+                localParam.IsChangeBySelf = false;
                 var inputModel = InputViewModel.InputModel(e.IP);
                 var index = 0;
                 foreach (var item in info.input_channel_status)
@@ -3183,11 +3183,11 @@ namespace UserRun.ViewModels
                 // Groups from the status are written to TagSetup before AnalysisTop. The final
                 // GroupSetted notice then recolours controls with them.
                 ParamManagerCollection.DicParamManager[e.IP].TagSetup.group = tagSetup.group; // 修改设备信息
-                isLocalParam.AnalysisTop(e.IP, tagSetup);
+                localParam.AnalysisTop(e.IP, tagSetup);
                 SystemSettingViewModel.Model(e.IP).Mute = (info.system_mute == 1) ? true : false;
                 HelperCollection.DicMsgManager[e.IP].NotfyMatrixInfoGetted();
                 HelperCollection.DicMsgManager[e.IP].NotifyMsg_GroupSetted(e);
-                isLocalParam.StartSendCheckMixerData();
+                localParam.StartSendCheckMixerData();
             }
         }
 
@@ -3205,15 +3205,15 @@ namespace UserRun.ViewModels
                 var mainModelLogined = CommonData.DicMainViewModels[e.IP];
                 if (this.iPSence.ContainsKey(e.IP))
                 {
-                    this.iPSence[e.IP] = (int)info.current_scene;
+                    this.iPSence[e.IP] = info.current_scene;
                 }
                 else
                 {
-                    this.iPSence.Add(e.IP, (int)info.current_scene);
+                    this.iPSence.Add(e.IP, info.current_scene);
                 }
 
-                var isLocalParam = ParamManagerCollection.DicParamManager[e.IP];
-                isLocalParam.IsChangeBySelf = false;
+                var localParam = ParamManagerCollection.DicParamManager[e.IP];
+                localParam.IsChangeBySelf = false;
                 var inputModel = InputViewModel.InputModel(e.IP);
                 var outputModel = OutputViewModel.OutputModel(e.IP);
                 var index = 0;
@@ -3263,10 +3263,10 @@ namespace UserRun.ViewModels
                 // TagSetup.group is set from a fresh tag_setup(0), because the v1 status has no
                 // group masks.
                 ParamManagerCollection.DicParamManager[e.IP].TagSetup.group = tagSetup.group; // 修改设备信息
-                isLocalParam.AnalysisTop(e.IP, tagSetup);
+                localParam.AnalysisTop(e.IP, tagSetup);
                 SystemSettingViewModel.Model(e.IP).Mute = (info.system_mute == 1) ? true : false;
                 HelperCollection.DicMsgManager[e.IP].NotfyMatrixInfoGetted();
-                isLocalParam.StartSendCheckMixerData();
+                localParam.StartSendCheckMixerData();
             }
         }
     }
