@@ -268,7 +268,7 @@ namespace UserRun.ViewModels
             // Refresh waits 3000 ms for search replies. After that the tick resets the controls
             // and logs in to known devices. DispatcherTimer ticks on the UI thread.
             this.timer.Interval = new TimeSpan(0, 0, 0, 0, 3000);
-            this.timer.Tick += this.OnTimer1TickEvent;
+            this.timer.Tick += this.OnTimerTickEvent;
         }
 
         /// <summary>
@@ -990,7 +990,7 @@ namespace UserRun.ViewModels
                 }));
         }
 
-        private async void OnTimer1TickEvent(object sender, EventArgs e)
+        private async void OnTimerTickEvent(object sender, EventArgs e)
         {
             // The timer is stopped first, so each refresh gives exactly one reset and login pass.
             this.timer.Stop();
@@ -1395,8 +1395,8 @@ namespace UserRun.ViewModels
                                             valueBind.Path = new PropertyPath("Value", new object[0]);
                                             valueBind.Mode = BindingMode.TwoWay;
                                             valueBind.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-                                            GainValueConverter gainvalueFilter = new GainValueConverter();
-                                            valueBind.Converter = gainvalueFilter;
+                                            GainValueConverter gainValueConverter = new GainValueConverter();
+                                            valueBind.Converter = gainValueConverter;
                                             valueBind.StringFormat = string.Empty;
                                             mixerBtn.SetBinding(FigureBase.TitleProperty, valueBind);
 
@@ -1841,17 +1841,17 @@ namespace UserRun.ViewModels
             // Removing before adding keeps one group handler per button across repeated resets.
             foreach (UserCheckButton item in drawingHost.mGroupLockCheckBtns)
             {
-                item.Checked -= this.UserControlButton_GroupproupCheckChanged;
-                item.Checked += this.UserControlButton_GroupproupCheckChanged;
+                item.Checked -= this.UserControlButton_GroupCheckChanged;
+                item.Checked += this.UserControlButton_GroupCheckChanged;
             }
         }
 
         /// <summary>
-        /// The user control button_ groupproup check changed.
+        /// The user control button_ group check changed.
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The event args.</param>
-        private void UserControlButton_GroupproupCheckChanged(object sender, RoutedEventArgs e)
+        private void UserControlButton_GroupCheckChanged(object sender, RoutedEventArgs e)
         {
             // Exclusive group: checking a button unchecks every other button with the same
             // GroupName on the current drawing host. A button that was checked first gets
