@@ -38,9 +38,9 @@ namespace System.Collections.Generic
 
 		public void Enqueue(T item, TPriority priority)
 		{
-			KeyValuePair<T, TPriority> keyValuePair = new KeyValuePair<T, TPriority>(item, priority);
-			this.elements.Add(keyValuePair);
-			this.PercolateUp(keyValuePair, this.Count);
+			KeyValuePair<T, TPriority> element = new KeyValuePair<T, TPriority>(item, priority);
+			this.elements.Add(element);
+			this.PercolateUp(element, this.Count);
 		}
 
 		public KeyValuePair<T, TPriority> Dequeue()
@@ -50,17 +50,17 @@ namespace System.Collections.Generic
 			{
 				throw new InvalidOperationException("Queue is empty.");
 			}
-			KeyValuePair<T, TPriority> keyValuePair = this.elements[1];
+			KeyValuePair<T, TPriority> head = this.elements[1];
 			// The last element refills the root. When count is 1 it is the root itself, so
 			// removing it empties the heap.
-			KeyValuePair<T, TPriority> keyValuePair2 = this.elements[count];
+			KeyValuePair<T, TPriority> last = this.elements[count];
 			this.elements.RemoveAt(count);
 			if (count > 1)
 			{
-				this.PercolateDown(keyValuePair2, 1);
+				this.PercolateDown(last, 1);
 			}
-			this.indexCache.Remove(keyValuePair.Key);
-			return keyValuePair;
+			this.indexCache.Remove(head.Key);
+			return head;
 		}
 
 		public KeyValuePair<T, TPriority> Peek()
@@ -74,8 +74,8 @@ namespace System.Collections.Generic
 
 		public bool TryGetValue(T item, out TPriority priority)
 		{
-			int num;
-			if (this.indexCache.TryGetValue(item, out num))
+			int index;
+			if (this.indexCache.TryGetValue(item, out index))
 			{
 				priority = this.elements[this.indexCache[item]].Value;
 				return true;
@@ -93,36 +93,36 @@ namespace System.Collections.Generic
 			}
 			set
 			{
-				int num;
-				if (this.indexCache.TryGetValue(item, out num))
+				int index;
+				if (this.indexCache.TryGetValue(item, out index))
 				{
-					int num2 = this.comparer.Compare(value, this.elements[num].Value);
+					int comparison = this.comparer.Compare(value, this.elements[index].Value);
 					// An equal priority leaves the slot and the stored value as they are.
-					if (num2 != 0)
+					if (comparison != 0)
 					{
 						if (this.reverseComparer)
 						{
-							// Here num2 is already non-zero, so ~ only flips its sign: 3 becomes
+							// Here comparison is already non-zero, so ~ only flips its sign: 3 becomes
 							// -4 and -2 becomes 1.
-							num2 = ~num2;
+							comparison = ~comparison;
 						}
-						KeyValuePair<T, TPriority> keyValuePair;
-						if (num2 < 0)
+						KeyValuePair<T, TPriority> element;
+						if (comparison < 0)
 						{
-							keyValuePair = new KeyValuePair<T, TPriority>(item, value);
-							this.PercolateUp(keyValuePair, num);
+							element = new KeyValuePair<T, TPriority>(item, value);
+							this.PercolateUp(element, index);
 							return;
 						}
-						keyValuePair = new KeyValuePair<T, TPriority>(item, value);
-						this.PercolateDown(keyValuePair, num);
+						element = new KeyValuePair<T, TPriority>(item, value);
+						this.PercolateDown(element, index);
 						return;
 					}
 				}
 				else
 				{
-					KeyValuePair<T, TPriority> keyValuePair = new KeyValuePair<T, TPriority>(item, value);
-					this.elements.Add(keyValuePair);
-					this.PercolateUp(keyValuePair, this.Count);
+					KeyValuePair<T, TPriority> element = new KeyValuePair<T, TPriority>(item, value);
+					this.elements.Add(element);
+					this.PercolateUp(element, this.Count);
 				}
 			}
 		}
@@ -137,16 +137,16 @@ namespace System.Collections.Generic
 
 		private void PercolateUp(KeyValuePair<T, TPriority> element, int elementIndex)
 		{
-			int num;
-			for (; elementIndex > 1; elementIndex = num)
+			int parentIndex;
+			for (; elementIndex > 1; elementIndex = parentIndex)
 			{
-				num = elementIndex >> 1;
-				if (this.HasHigherPriority(this.elements[num], element))
+				parentIndex = elementIndex >> 1;
+				if (this.HasHigherPriority(this.elements[parentIndex], element))
 				{
 					break;
 				}
-				this.elements[elementIndex] = this.elements[num];
-				this.indexCache[this.elements[num].Key] = elementIndex;
+				this.elements[elementIndex] = this.elements[parentIndex];
+				this.indexCache[this.elements[parentIndex].Key] = elementIndex;
 			}
 			this.elements[elementIndex] = element;
 			this.indexCache[element.Key] = elementIndex;
@@ -159,10 +159,10 @@ namespace System.Collections.Generic
 			// slot 2 the children checked are 4 and 5.
 			while ((elementIndex = elementIndex << 1) < count)
 			{
-				int num = elementIndex | 1;
-				if (num < count && this.HasHigherPriority(this.elements[num], this.elements[elementIndex]))
+				int rightChildIndex = elementIndex | 1;
+				if (rightChildIndex < count && this.HasHigherPriority(this.elements[rightChildIndex], this.elements[elementIndex]))
 				{
-					elementIndex = num;
+					elementIndex = rightChildIndex;
 				}
 				if (this.HasHigherPriority(element, this.elements[elementIndex]))
 				{
@@ -177,13 +177,13 @@ namespace System.Collections.Generic
 
 		private bool HasHigherPriority(KeyValuePair<T, TPriority> higher, KeyValuePair<T, TPriority> lower)
 		{
-			int num = this.comparer.Compare(higher.Value, lower.Value);
+			int comparison = this.comparer.Compare(higher.Value, lower.Value);
 			if (this.reverseComparer)
 			{
 				// ~0 is -1, so under reverseComparer equal priorities count as higher.
-				num = ~num;
+				comparison = ~comparison;
 			}
-			return num < 0;
+			return comparison < 0;
 		}
 	}
 }
