@@ -324,29 +324,29 @@ namespace UserEdit
 				else
 				{
 					var items = e.SelectedFigures.ToList();
-					var arr = new List<UIElement>();
+					var elements = new List<UIElement>();
 					foreach (UIElement itm in items)
 					{
 						// Containers are unwrapped so the grid shows the hosted control, not its
 						// wrapper.
 						if (itm is UsCtrlContainer)
 						{
-							arr.Add((itm as UsCtrlContainer).Content as UIElement);
+							elements.Add((itm as UsCtrlContainer).Content as UIElement);
 						}
 						else
 						{
-							arr.Add(itm);
+							elements.Add(itm);
 						}
 					}
 					// One element uses the single-object overload, several use the collection
 					// overload, and none falls back to the drawing.
-					if (arr.Count() == 1)
+					if (elements.Count() == 1)
 					{
-						ShowProperties(arr[0]);
+						ShowProperties(elements[0]);
 					}
-					else if(arr.Count>1)
+					else if(elements.Count>1)
 					{
-						ShowProperties(arr);
+						ShowProperties(elements);
 					}
 					else
 					{
@@ -409,7 +409,7 @@ namespace UserEdit
 		#endregion
 
 		#region 拖拽相关
-		private Point MPoint { get; set; }
+		private Point MouseDownPoint { get; set; }
 
 		private object lockobj = new object();
 		private bool _draging = false;
@@ -423,7 +423,7 @@ namespace UserEdit
 			{
 				// The position is relative to the pressed button, the same reference the move
 				// handler uses.
-				MPoint = e.GetPosition((sender as DragToolButton));
+				MouseDownPoint = e.GetPosition((sender as DragToolButton));
 			}
 		}
 
@@ -442,7 +442,7 @@ namespace UserEdit
 				Point curPos = e.GetPosition((sender as DragToolButton));
 				// A drag starts only after moving more than 2 units from the press point on either
 				// axis. For example, a press at (10,10) starts one at (13,10) but not at (12,11).
-				if (Math.Abs(curPos.X - MPoint.X) > 2 || Math.Abs(curPos.Y - MPoint.Y) > 2)
+				if (Math.Abs(curPos.X - MouseDownPoint.X) > 2 || Math.Abs(curPos.Y - MouseDownPoint.Y) > 2)
 				{
 					lock (lockobj)
 					{
@@ -467,10 +467,10 @@ namespace UserEdit
 
 		private void InitShotcutKey()
 		{
-			var P = new KeyBinding(CommonData.CMainWindowViewModel.FileOpenCmd, Key.O, ModifierKeys.Control);
-			this.InputBindings.Add(P);
-			var R = new KeyBinding(CommonData.CMainWindowViewModel.AddFileCmd, Key.N, ModifierKeys.Control);
-			this.InputBindings.Add(R);
+			var O = new KeyBinding(CommonData.CMainWindowViewModel.FileOpenCmd, Key.O, ModifierKeys.Control);
+			this.InputBindings.Add(O);
+			var N = new KeyBinding(CommonData.CMainWindowViewModel.AddFileCmd, Key.N, ModifierKeys.Control);
+			this.InputBindings.Add(N);
 			var S = new KeyBinding(CommonData.CMainWindowViewModel.FileSaveCmd, Key.S, ModifierKeys.Control);
 			this.InputBindings.Add(S);
 			var F5 = new KeyBinding(CommonData.CMainWindowViewModel.PushArchiveCmd, Key.F5, ModifierKeys.None);
@@ -513,9 +513,8 @@ namespace UserEdit
 			{
 				// Reads WPF's non-public Window.CriticalHandle by reflection. If that internal
 				// member is ever renamed, GetProperty returns null and this getter throws.
-				var val = typeof(Window).GetProperty("CriticalHandle",
+				return (IntPtr)typeof(Window).GetProperty("CriticalHandle",
 						  BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this, new object[0]);
-				return (IntPtr)val;
 			}
 		}
 
@@ -635,7 +634,7 @@ namespace UserEdit
 		}
 
 		#region 关闭时被调用
-		private void Button_7_Click(object sender, RoutedEventArgs e)
+		private void CloseButton_Click(object sender, RoutedEventArgs e)
 		{
 		}
 		protected override void OnClosing(CancelEventArgs e)
