@@ -47,9 +47,8 @@ namespace quadaNix.UI.Dialogs
         private void cbox_inputType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             KeyValuePair<EnumSystemCmdype, string> selected = (KeyValuePair<EnumSystemCmdype, string>)cbox_inputType.SelectedItem;
-            EnumSystemCmdype t = selected.Key;
             Dictionary<EnumCMDType, string> controltype = new Dictionary<EnumCMDType, string>();
-            switch (t)
+            switch (selected.Key)
             {
                 case EnumSystemCmdype.INPUT:
                     controltype.Add(EnumCMDType.ADDVOLUME, (TryFindResource("l_editvolumebtncommandwnd_3")).ToString());

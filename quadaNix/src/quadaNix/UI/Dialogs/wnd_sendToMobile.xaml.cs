@@ -30,10 +30,10 @@ namespace quadaNix.UI.Dialogs
         public wnd_sendToMobile()
         {
             InitializeComponent();
-            NewMethod();
+            InitEvents();
         }
 
-        private void NewMethod()
+        private void InitEvents()
         {
             // Removing before adding keeps a single subscription if this runs more than once.
             this.Loaded -= quadaNixWindow_Loaded;
