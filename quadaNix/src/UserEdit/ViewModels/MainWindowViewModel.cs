@@ -1236,17 +1236,17 @@ namespace UserEdit.ViewModels
         private void QueryRelateSkipPageEnable()
         {
             List<ControlBase> controlBases = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule();
-            var i = 0;
+            var skipPageCount = 0;
             foreach (var item in controlBases)
             {
                 if (item is UserSkipPage)
                 {
-                    i++;
+                    skipPageCount++;
                 }
             }
 
             // Linking is enabled only with exactly one UserSkipPage in the selection.
-            if (i == 1)
+            if (skipPageCount == 1)
             {
                 this.RelateSkipPageEnable = true;
             }
@@ -1353,21 +1353,21 @@ namespace UserEdit.ViewModels
         #region 自定义编辑命令
         private void EditCommand()
         {
-            ControlBase _Item = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule().FirstOrDefault();
+            ControlBase selectedModule = CommonData.MCurrentDrawingHost.DrawingControl.Drawing.GetSelectedModule().FirstOrDefault();
 
-            if (_Item == null)
+            if (selectedModule == null)
             {
                 return;
             }
             // Types other than these four have no command editor, and nothing happens.
-            switch (_Item.ControlType)
+            switch (selectedModule.ControlType)
             {
                 case ControlType.UserJumpPageButton:
                     {
                         wnd_editCommand wnd = new wnd_editCommand();
                         wnd.Owner = Application.Current.MainWindow;
                         wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        wnd.DataContext = (_Item as UserJumpPageButton).ListCmd;
+                        wnd.DataContext = (selectedModule as UserJumpPageButton).ListCmd;
                         wnd.ShowDialog();
                         break;
                     }
@@ -1376,7 +1376,7 @@ namespace UserEdit.ViewModels
                         wnd_editCommand wnd = new wnd_editCommand();
                         wnd.Owner = Application.Current.MainWindow;
                         wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        wnd.DataContext = (_Item as UserButton).ListCmd;
+                        wnd.DataContext = (selectedModule as UserButton).ListCmd;
                         wnd.ShowDialog();
                         break;
                     }
@@ -1385,9 +1385,9 @@ namespace UserEdit.ViewModels
                         wnd_editCheckBtnCommand wnd = new wnd_editCheckBtnCommand();
                         wnd.Owner = Application.Current.MainWindow;
                         wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        wnd.DataContext = _Item;
-                        wnd.pannel_systemcmd.DataContext = (_Item as UserCheckButton).SystemCmd;
-                        wnd.dg.DataContext = (_Item as UserCheckButton).ListCmd;
+                        wnd.DataContext = selectedModule;
+                        wnd.pannel_systemcmd.DataContext = (selectedModule as UserCheckButton).SystemCmd;
+                        wnd.dg.DataContext = (selectedModule as UserCheckButton).ListCmd;
                         wnd.ShowDialog();
                         break;
                     }
@@ -1396,21 +1396,21 @@ namespace UserEdit.ViewModels
                         wnd_editUserGainCommand wnd = new wnd_editUserGainCommand(EnumSystemCmdype.MATRIX);
                         wnd.Owner = Application.Current.MainWindow;
                         wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        wnd.DataContext = _Item;
-                        wnd.pannel_systemcmd.DataContext = (_Item as UserMixerGain).SystemCmd;
+                        wnd.DataContext = selectedModule;
+                        wnd.pannel_systemcmd.DataContext = (selectedModule as UserMixerGain).SystemCmd;
                         // The system command is cloned before the dialog opens. Cancel restores
                         // the clone, and OK copies the chosen channel indexes onto the gain
                         // control.
-                        var _clone = (_Item as UserMixerGain).SystemCmd.Clone();
+                        var savedSystemCmd = (selectedModule as UserMixerGain).SystemCmd.Clone();
                         wnd.ShowDialog();
                         if (!wnd.DialogResult.Value)
                         {
-                            (_Item as UserMixerGain).SystemCmd = _clone;
+                            (selectedModule as UserMixerGain).SystemCmd = savedSystemCmd;
                         }
                         else
                         {
-                            (_Item as UserMixerGain).InIndex = (_Item as UserMixerGain).SystemCmd.ChanIndex_In;
-                            (_Item as UserMixerGain).OutIndex = (_Item as UserMixerGain).SystemCmd.ChanIndex_Out;
+                            (selectedModule as UserMixerGain).InIndex = (selectedModule as UserMixerGain).SystemCmd.ChanIndex_In;
+                            (selectedModule as UserMixerGain).OutIndex = (selectedModule as UserMixerGain).SystemCmd.ChanIndex_Out;
                         }
                         break;
                     }
@@ -1496,8 +1496,8 @@ namespace UserEdit.ViewModels
                     // name saves nothing.
                     controlBases.ForEach((Action<ControlBase>)delegate (ControlBase item)
                     {
-                        var cs = item.StyleList.FirstOrDefault(c => c.StyleName == wnd.tb_styleName.Text);
-                        if (cs != null)
+                        var existingStyle = item.StyleList.FirstOrDefault(c => c.StyleName == wnd.tb_styleName.Text);
+                        if (existingStyle != null)
                         {
                             item.SaveStyle(wnd.tb_styleName.Text + (item.StyleList.Count + 1).ToString());
                         }
@@ -2007,12 +2007,12 @@ namespace UserEdit.ViewModels
             // Each page adds a layer tree of the page, then "分组", then "控件" nested inside it.
             PageLayerMenu pageLayerMenu = new PageLayerMenu();
             pageLayerMenu.Name = title;
-            PageLayerMenu pageLayerMenu1 = new PageLayerMenu();
-            pageLayerMenu1.Name = "分组";
-            pageLayerMenu.Menus.Add(pageLayerMenu1);
-            PageLayerMenu pageLayerMenu2 = new PageLayerMenu();
-            pageLayerMenu2.Name = "控件";
-            pageLayerMenu1.Menus.Add(pageLayerMenu2);
+            PageLayerMenu groupMenu = new PageLayerMenu();
+            groupMenu.Name = "分组";
+            pageLayerMenu.Menus.Add(groupMenu);
+            PageLayerMenu controlMenu = new PageLayerMenu();
+            controlMenu.Name = "控件";
+            groupMenu.Menus.Add(controlMenu);
             this._LayerPages.Add(pageLayerMenu);
             // The counter follows the page count, so numbering restarts from gaps after pages are
             // closed.
@@ -2340,12 +2340,12 @@ namespace UserEdit.ViewModels
                     }
                 }
             }
-            JsonSerializerSettings sets = new JsonSerializerSettings();
+            JsonSerializerSettings settings = new JsonSerializerSettings();
             // Null members are omitted. The loader therefore treats absent keys such as Width,
             // Height, DeviceIdom and ScreenScale as optional.
-            sets.NullValueHandling = NullValueHandling.Ignore;
+            settings.NullValueHandling = NullValueHandling.Ignore;
 
-            jsonData = JsonConvert.SerializeObject(projectJson, sets);
+            jsonData = JsonConvert.SerializeObject(projectJson, settings);
             return jsonData;
         }
         #endregion
@@ -2435,9 +2435,9 @@ namespace UserEdit.ViewModels
                 // Control types are resolved by full name from the loaded assembly whose name
                 // contains "UserEdit.Controls".
                 Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name.Contains("UserEdit.Controls"));
-                Type type1 = assembly.GetType(type);
+                Type controlType = assembly.GetType(type);
 
-                if (type1 == null)
+                if (controlType == null)
                 {
                     // A control of an unknown type is skipped; the rest of the page still loads.
                     continue;
@@ -2492,7 +2492,7 @@ namespace UserEdit.ViewModels
                     }
                 }
 
-                object ctrl = JsonConvert.DeserializeObject(jToken.ToString(), type1);
+                object ctrl = JsonConvert.DeserializeObject(jToken.ToString(), controlType);
                 if (ctrl == null)
                 {
                     // A null result is skipped too.
@@ -2503,7 +2503,7 @@ namespace UserEdit.ViewModels
                 // from the finished control.
                 if (ctrl is ControlBase && isSetBgImg)
                 {
-                    (ctrl as ControlBase).BgColor = (Brush)(ctrl as ControlBase).BgImage.BushImage;
+                    (ctrl as ControlBase).BgColor = (ctrl as ControlBase).BgImage.BushImage;
                 }
                 if (isSetCheckedBgImg)
                 {
@@ -2511,16 +2511,16 @@ namespace UserEdit.ViewModels
                     if (checkButton != null)
                     {
                         checkButton.CheckedBackground = checkButton.CheckedBackground;
-                        checkButton.CheckedBackground = (Brush)checkButton.CheckedBgImage.BushImage;
+                        checkButton.CheckedBackground = checkButton.CheckedBgImage.BushImage;
                     }
                 }
                 if (isSetThumbBgImg && ctrl is UserChan)
                 {
-                    (ctrl as UserChan).ThumbBackGroud = (Brush)(ctrl as UserChan).ThumbBackGroudImage.BushImage;
+                    (ctrl as UserChan).ThumbBackGroud = (ctrl as UserChan).ThumbBackGroudImage.BushImage;
                 }
                 if (isSetThumbBgImg && ctrl is UserMixerGain)
                 {
-                    (ctrl as UserMixerGain).ThumbBackGroud = (Brush)(ctrl as UserMixerGain).ThumbBackGroudImage.BushImage;
+                    (ctrl as UserMixerGain).ThumbBackGroud = (ctrl as UserMixerGain).ThumbBackGroudImage.BushImage;
                 }
 
                 drawingHost.DrawingControl.InitDrawing(true);
