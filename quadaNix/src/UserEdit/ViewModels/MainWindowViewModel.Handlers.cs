@@ -69,24 +69,24 @@ namespace UserEdit.ViewModels {
         /// <summary>
         /// 显示 / 隐藏网络线
         /// </summary>
-        /// <param name="a"></param>
-        private void RulerVisibleStateChanged(bool a)
+        /// <param name="isVisible"></param>
+        private void RulerVisibleStateChanged(bool isVisible)
         {
             foreach (LayoutDocument layoutDocument in _docPane.Children)
             {
-                (layoutDocument.Content as DrawingHost).DrawingControl.GridVisible = a ? Visibility.Visible : Visibility.Hidden;
+                (layoutDocument.Content as DrawingHost).DrawingControl.GridVisible = isVisible ? Visibility.Visible : Visibility.Hidden;
             }
         }
         /// <summary>
         /// 显示 / 隐藏 横纵标尺
         /// </summary>
-        /// <param name="a"></param>
-        private void VisibilityStateChanged(bool a)
+        /// <param name="isVisible"></param>
+        private void VisibilityStateChanged(bool isVisible)
         {
             foreach (LayoutDocument layoutDocument in _docPane.Children)
             {
-                (layoutDocument.Content as DrawingHost).HRuler.Visibility = a ? Visibility.Visible : Visibility.Collapsed;
-                (layoutDocument.Content as DrawingHost).VRuler.Visibility = a ? Visibility.Visible : Visibility.Collapsed;
+                (layoutDocument.Content as DrawingHost).HRuler.Visibility = isVisible ? Visibility.Visible : Visibility.Collapsed;
+                (layoutDocument.Content as DrawingHost).VRuler.Visibility = isVisible ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -157,7 +157,7 @@ namespace UserEdit.ViewModels {
         /// <summary>
         /// Covers every opened page, including pages hidden from the pane.
         /// </summary>
-        private void SetUserEditLock(bool a)
+        private void SetUserEditLock(bool isEnabled)
         {
             foreach (LayoutDocument layoutDocument in ListDoc)
             {
@@ -167,8 +167,8 @@ namespace UserEdit.ViewModels {
                 {
                     foreach (ControlBase figure in drawing.Figures)
                     {
-                        figure.IsEnabled = a;
-                        if (a)
+                        figure.IsEnabled = isEnabled;
+                        if (isEnabled)
                         {
                             figure.Selected = false;
                         }
@@ -596,14 +596,14 @@ namespace UserEdit.ViewModels {
             }
                 ));
         }
-        private void HandleDocPaneChildCollectionUpdate(object a)
+        private void HandleDocPaneChildCollectionUpdate(object sender)
         {
             try
             {
                 lock (obj)
                 {
 
-                    var pane=a as LayoutDocumentPane;
+                    var pane=sender as LayoutDocumentPane;
 
                     RemoveInvalidPages(pane);
 
@@ -650,9 +650,8 @@ namespace UserEdit.ViewModels {
         {
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                LayoutDocumentPane pane1 = pane;
                 // An empty pane clears every page menu at once.
-                if (pane1.Children.Count == 0)
+                if (pane.Children.Count == 0)
                 {
                     LayerPages.Clear();
                 }
@@ -664,7 +663,7 @@ namespace UserEdit.ViewModels {
                     for (int i = _layerPages.Count - 1; i >= 0; i--)
                     {
                         var page = _layerPages[i];
-                        var doc = pane1.Children.FirstOrDefault(item => item.Title == page.Name);
+                        var doc = pane.Children.FirstOrDefault(item => item.Title == page.Name);
                         if (doc != null && _layerPages.Count(item => item.Name == doc.Title) > 1)
                         {
                             _layerPages.Remove(page);
@@ -1292,14 +1291,14 @@ namespace UserEdit.ViewModels {
             }
         }
 
-        private async void OpenFile(string a)
+        private async void OpenFile(string fileName)
         {
 
-            if (File.Exists(a))
+            if (File.Exists(fileName))
             {
                 // Files may be plain JSON or base64 compressed JSON; only base64 content is
                 // decompressed. Save always writes the compressed form.
-                string fileContent = File.ReadAllText(a);
+                string fileContent = File.ReadAllText(fileName);
                 //过度期，检测是否解压
                 if (Lib.IsBase64(fileContent))
                 {
@@ -1309,7 +1308,7 @@ namespace UserEdit.ViewModels {
                 // unsaved-changes prompt.
                 if ((await ParseProject(fileContent)))
                  {
-                    SavedPath = a;
+                    SavedPath = fileName;
                     NeedSave = false;
                 }
             }
@@ -1586,18 +1585,18 @@ namespace UserEdit.ViewModels {
 
                 if (deserializeObject is ControlBase && isSetBkImage)
                 {
-                    ((ControlBase)deserializeObject).BgColor = (Brush)((ControlBase) deserializeObject).BgImage.BushImage;
+                    ((ControlBase)deserializeObject).BgColor = ((ControlBase) deserializeObject).BgImage.BushImage;
                 }
 
                 if (isSetMixerBkImage && deserializeObject is UserChan)
                 {
                     ((UserChan) deserializeObject).ThumbBackGroud =
-                        (Brush) ((UserChan) deserializeObject).ThumbBackGroudImage.BushImage;
+                        ((UserChan) deserializeObject).ThumbBackGroudImage.BushImage;
                 }
                 if (isSetMixerBkImage && deserializeObject is UserMixerGain)
                 {
                     ((UserMixerGain)deserializeObject).ThumbBackGroud =
-                        (Brush)((UserMixerGain)deserializeObject).ThumbBackGroudImage.BushImage;
+                        ((UserMixerGain)deserializeObject).ThumbBackGroudImage.BushImage;
                 }
                 #region 如果IDSPModule发布到此区域时判断是否已经发送过这个ModuleID 如果没有就添加
                 // Called once per control so the drawing exists before the first Add or
