@@ -215,10 +215,10 @@ namespace UserEdit
                                 // Mute buttons form a single strip, not a grid. Those with a
                                 // negative InIndex are left out. The rest are numbered in order
                                 // from StartIndex and bound to InputMute.
-                                var toggeleBtns1 = toggeleBtns.Where(c => c.InIndex >= 0).ToList().OrderBy(k => k.InIndex).ToList();
+                                var inputMutes = toggeleBtns.Where(c => c.InIndex >= 0).ToList().OrderBy(k => k.InIndex).ToList();
 
                                 var curRow = 0;
-                                foreach (var item in toggeleBtns1)
+                                foreach (var item in inputMutes)
                                 {
                                     if (curRow <= btn.EndIndex - btn.StartIndex)
                                     {
@@ -248,10 +248,10 @@ namespace UserEdit
                             case Enum_InputType.OUTPUT:
                                 // On the output side, mute buttons with a negative OutIndex are
                                 // left out. The rest are bound to OutputMute in OutIndex order.
-                                var toggeleBtns2 = toggeleBtns.Where(c => c.OutIndex >= 0).ToList().OrderBy(k => k.OutIndex).ToList();
+                                var outputMutes = toggeleBtns.Where(c => c.OutIndex >= 0).ToList().OrderBy(k => k.OutIndex).ToList();
 
                                 var curColumn = 0;
-                                foreach (var item in toggeleBtns2)
+                                foreach (var item in outputMutes)
                                 {
                                     if (curColumn <= btn.EndIndex - btn.StartIndex)
                                     {
@@ -396,21 +396,21 @@ namespace UserEdit
         {
             // Labels are matched by module ID and Label type, the same way the buttons are. Ones
             // with a negative index on the paged axis are left alone.
-            var text = parent.Drawing.Figures.Where(c => c is UsCtrlContainer
+            var labels = parent.Drawing.Figures.Where(c => c is UsCtrlContainer
             && (c as UsCtrlContainer).Content is LabelExt
              && (c as UsCtrlContainer).UsType == Enum_UsType.Label
              && ((c as UsCtrlContainer).Content as LabelExt).ModuelID == btn.ModuelID)
                 .Select(m => (m as UsCtrlContainer).Content)
                 .OfType<LabelExt>().ToList();
-            if (text != null && text.Count > 0)
+            if (labels != null && labels.Count > 0)
             {
                 switch (btn.InputType)
                 {
                     case Enum_InputType.INPUT:
-                        var text1 = text.Where(c => c.InIndex >= 0).ToList().OrderBy(k => k.InIndex).ToList();
+                        var inputLabels = labels.Where(c => c.InIndex >= 0).ToList().OrderBy(k => k.InIndex).ToList();
 
                         var curRow = 0;
-                        foreach (var item in text1)
+                        foreach (var item in inputLabels)
                         {
                             // The index is set before the visibility check, so hidden labels also
                             // move past EndIndex and keep their order.
@@ -432,10 +432,10 @@ namespace UserEdit
                         break;
 
                     case Enum_InputType.OUTPUT:
-                        var text2 = text.Where(c => c.OutIndex >= 0).ToList().OrderBy(k => k.OutIndex).ToList();
+                        var outputLabels = labels.Where(c => c.OutIndex >= 0).ToList().OrderBy(k => k.OutIndex).ToList();
                         var curColumn = 0;
 
-                        foreach (var item in text2)
+                        foreach (var item in outputLabels)
                         {
                             item.OutIndex = curColumn + btn.StartIndex;
 

@@ -29,8 +29,8 @@ namespace UserEdit
     /// </summary>
     public partial class PreviewPaste : Behavior
     {
-        private bool XG = false;
-        private bool YG = false;
+        private bool xSnapped = false;
+        private bool ySnapped = false;
         private Point[][] align = new Point[2][];
         private Point startPoint = new Point();
         private List<Rectangle> markers = null;
@@ -50,7 +50,7 @@ namespace UserEdit
                     // every other item by the same amount, so the group keeps its layout. Example:
                     // first item at (100,50) and mouse at (300,200) give an offset of (200,150),
                     // so an item at (120,80) previews at (320,230).
-                    var v = startPoint.Minus(new Point(CommonData.ClipBoradUserEdit[0].Pt_X, CommonData.ClipBoradUserEdit[0].Pt_Y));
+                    var offset = startPoint.Minus(new Point(CommonData.ClipBoradUserEdit[0].Pt_X, CommonData.ClipBoradUserEdit[0].Pt_Y));
                     foreach (var item in CommonData.ClipBoradUserEdit)
                     {
                         // Records the source's current size on the item before it is painted into
@@ -69,8 +69,8 @@ namespace UserEdit
                         rectangle.Opacity = 0.4;
                         ParentCanvas.Children.Add(rectangle);
                         markers.Add(rectangle);
-                        Canvas.SetLeft(rectangle, item.Pt_X + v.X);
-                        Canvas.SetTop(rectangle, item.Pt_Y + v.Y);
+                        Canvas.SetLeft(rectangle, item.Pt_X + offset.X);
+                        Canvas.SetTop(rectangle, item.Pt_Y + offset.Y);
                         // A very high z-index keeps the previews drawn above the existing figures.
                         Panel.SetZIndex(rectangle, 590000);
                     }
@@ -127,10 +127,10 @@ namespace UserEdit
                                         var control = (((rectangle.Fill as VisualBrush).Visual) as ControlBase);
                                         if (control != null)
                                         {
-                                            var flag = control.GetType().GetProperty("Alias");
-                                            if (flag != null)
+                                            var aliasProperty = control.GetType().GetProperty("Alias");
+                                            if (aliasProperty != null)
                                             {
-                                                string _alias = flag.GetValue(control) as string;
+                                                string _alias = aliasProperty.GetValue(control) as string;
                                                 if (!string.IsNullOrEmpty(_alias))
                                                 {
                                                     // Example: two copied controls with alias "A" both
@@ -154,11 +154,11 @@ namespace UserEdit
                                             // and rebound.
                                             if (control is ModuleControlBase)
                                             {
-                                                var obj = control.Clone(CommonData.MCurrentDrawingHost.CurrentDrawing) as ModuleControlBase;
-                                                var info = obj.GetType().GetProperty("Alias");
-                                                if (info != null && flag.CanWrite)
+                                                var copy = control.Clone(CommonData.MCurrentDrawingHost.CurrentDrawing) as ModuleControlBase;
+                                                var info = copy.GetType().GetProperty("Alias");
+                                                if (info != null && aliasProperty.CanWrite)
                                                 {
-                                                    info.SetValue(obj, newAlias);
+                                                    info.SetValue(copy, newAlias);
                                                 }
                                                 // Only when the drawing had no figures before this
                                                 // paste does a copy keep its source's InIndex, and
@@ -169,45 +169,45 @@ namespace UserEdit
                                                     {
                                                         case ControlType.UserChan:
                                                             var chan = control as UserChan;
-                                                            if (chan != null && obj is UserChan)
+                                                            if (chan != null && copy is UserChan)
                                                             {
-                                                                var chan1 = obj as UserChan;
-                                                                if (chan.ChanType == chan1.ChanType)
+                                                                var chanCopy = copy as UserChan;
+                                                                if (chan.ChanType == chanCopy.ChanType)
                                                                 {
-                                                                    chan1.InIndex = chan.InIndex;
+                                                                    chanCopy.InIndex = chan.InIndex;
                                                                 }
                                                             }
                                                             break;
                                                         case ControlType.UserGain:
                                                             var gain = control as UserGain;
-                                                            if (gain != null && obj is UserGain)
+                                                            if (gain != null && copy is UserGain)
                                                             {
-                                                                var gain1 = obj as UserGain;
-                                                                if (gain.ChanType == gain1.ChanType)
+                                                                var gainCopy = copy as UserGain;
+                                                                if (gain.ChanType == gainCopy.ChanType)
                                                                 {
-                                                                    gain1.InIndex = gain.InIndex;
+                                                                    gainCopy.InIndex = gain.InIndex;
                                                                 }
                                                             }
                                                             break;
                                                         case ControlType.UserLevel:
                                                             var _level = control as UserLevel;
-                                                            if (_level != null && obj is UserLevel)
+                                                            if (_level != null && copy is UserLevel)
                                                             {
-                                                                var _level1 = obj as UserLevel;
-                                                                if (_level.ChanType == _level1.ChanType)
+                                                                var levelCopy = copy as UserLevel;
+                                                                if (_level.ChanType == levelCopy.ChanType)
                                                                 {
-                                                                    _level1.InIndex = _level.InIndex;
+                                                                    levelCopy.InIndex = _level.InIndex;
                                                                 }
                                                             }
                                                             break;
                                                         case ControlType.UserTextBox:
                                                             var textBox = control as UserTextBox;
-                                                            if (textBox != null && obj is UserTextBox)
+                                                            if (textBox != null && copy is UserTextBox)
                                                             {
-                                                                var textBox1 = obj as UserTextBox;
-                                                                if (textBox.ChanType == textBox1.ChanType)
+                                                                var textBoxCopy = copy as UserTextBox;
+                                                                if (textBox.ChanType == textBoxCopy.ChanType)
                                                                 {
-                                                                    textBox1.InIndex = textBox.InIndex;
+                                                                    textBoxCopy.InIndex = textBox.InIndex;
                                                                 }
                                                             }
                                                             break;
@@ -216,17 +216,17 @@ namespace UserEdit
 
                                                 // The copy lands where the preview was dropped, not
                                                 // where the source sits.
-                                                if (obj != null)
+                                                if (copy != null)
                                                 {
                                                     var left = Canvas.GetLeft(rectangle);
                                                     var top = Canvas.GetTop(rectangle);
-                                                    obj.MoveTo(left, top);
-                                                    obj.Selected = true;
+                                                    copy.MoveTo(left, top);
+                                                    copy.Selected = true;
                                                 }
                                                 // Module controls are added one at a time here.
                                                 // Containers are collected in newObjects and added
                                                 // together in the continuation.
-                                                Actions.Add(Drawing, obj);
+                                                Actions.Add(Drawing, copy);
                                             }
                                             else if (control is UsCtrlContainer)
                                             {
@@ -245,9 +245,9 @@ namespace UserEdit
                                                     newContent = new Meter();
                                                     if (old_ctrlContainer.Content is quadaNix.GFigure.Controls.Meter)
                                                     {
-                                                        quadaNix.GFigure.Controls.Meter cont = old_ctrlContainer.Content as quadaNix.GFigure.Controls.Meter;
+                                                        quadaNix.GFigure.Controls.Meter sourceMeter = old_ctrlContainer.Content as quadaNix.GFigure.Controls.Meter;
                                                         Meter meter = newContent as Meter;
-                                                        meter.Direction = cont.Direction;
+                                                        meter.Direction = sourceMeter.Direction;
                                                     }
                                                 }
                                                 else
@@ -289,21 +289,21 @@ namespace UserEdit
                                                 ctrlContainer.IsEnabled = false;
 
                                                 {
-                                                    Control control2 = old_ctrlContainer.Content as Control;
+                                                    Control sourceContent = old_ctrlContainer.Content as Control;
                                                     // DSP-aware content gets the source container's
                                                     // module id, address and module type. When the
                                                     // source content's DataContext is a NotifyData, it
                                                     // also gets that data's channel index.
                                                     if (newContent is IDSPUserBase)
                                                     {
-                                                        IDSPUserBase property = newContent as IDSPUserBase;
-                                                        property.ModuelID = old_ctrlContainer.ModuleID;
-                                                        property.IPAddr = old_ctrlContainer.IPAddr;
-                                                        if (control2.DataContext is NotifyData)
+                                                        IDSPUserBase dspContent = newContent as IDSPUserBase;
+                                                        dspContent.ModuelID = old_ctrlContainer.ModuleID;
+                                                        dspContent.IPAddr = old_ctrlContainer.IPAddr;
+                                                        if (sourceContent.DataContext is NotifyData)
                                                         {
-                                                            property.InIndex = (control2.DataContext as NotifyData).ChanIndex;
+                                                            dspContent.InIndex = (sourceContent.DataContext as NotifyData).ChanIndex;
                                                         }
-                                                        property.DSPModuleType = old_ctrlContainer.DSPModuleType;
+                                                        dspContent.DSPModuleType = old_ctrlContainer.DSPModuleType;
                                                     }
                                                     // Each case points the new content at the source's
                                                     // DataContext with the source's binding path. Source
@@ -314,89 +314,89 @@ namespace UserEdit
                                                     {
                                                         case Enum_UsType.ToggleButton:
                                                             {
-                                                                CornerToogleButton to3 = old_ctrlContainer.Content as CornerToogleButton;
+                                                                CornerToogleButton sourceToggleButton = old_ctrlContainer.Content as CornerToogleButton;
                                                                 CornerToogleButton cornerToogleButton = newContent as CornerToogleButton;
-                                                                cornerToogleButton.DataContext = to3.DataContext;
+                                                                cornerToogleButton.DataContext = sourceToggleButton.DataContext;
                                                                 // Reuses the path of the source's IsChecked binding
                                                                 // and makes it two-way.
-                                                                BindingExpression bindingexpression_1 = to3.GetBindingExpression(ToggleButton.IsCheckedProperty);
+                                                                BindingExpression sourceBinding = sourceToggleButton.GetBindingExpression(ToggleButton.IsCheckedProperty);
                                                                 Binding binding2 = new Binding()
                                                                 {
-                                                                    Source = to3.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Source = sourceToggleButton.DataContext,
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(cornerToogleButton, ToggleButton.IsCheckedProperty, binding2);
-                                                                cornerToogleButton.AddBindingProperties(EnumCtrlProperty.IsCheckedProperty, bindingexpression_1.ParentBinding.Path.Path);
+                                                                cornerToogleButton.AddBindingProperties(EnumCtrlProperty.IsCheckedProperty, sourceBinding.ParentBinding.Path.Path);
                                                                 break;
                                                             }
                                                         case Enum_UsType.MixerButton:
                                                             {
-                                                                EditCornerToggleButton ecto3 = old_ctrlContainer.Content as EditCornerToggleButton;
-                                                                EditCornerToggleButton ecto4 = newContent as EditCornerToggleButton;
-                                                                ecto4.DataContext = ecto3.DataContext;
+                                                                EditCornerToggleButton sourceButton = old_ctrlContainer.Content as EditCornerToggleButton;
+                                                                EditCornerToggleButton copyButton = newContent as EditCornerToggleButton;
+                                                                copyButton.DataContext = sourceButton.DataContext;
                                                                 // Crosspoint button: the copy keeps the same
                                                                 // input/output pair and binds to that MixMatrix
                                                                 // cell. If the DataContext is not an IRouter, no
                                                                 // binding is made and the indexes stay as
                                                                 // serialized.
-                                                                var router = ecto3.DataContext as IRouter;
+                                                                var router = sourceButton.DataContext as IRouter;
                                                                 if (router != null)
                                                                 {
-                                                                    ecto4.InIndex = ecto3.InIndex;
-                                                                    ecto4.OutIndex = ecto3.OutIndex;
-                                                                    Binding b4 = new Binding()
+                                                                    copyButton.InIndex = sourceButton.InIndex;
+                                                                    copyButton.OutIndex = sourceButton.OutIndex;
+                                                                    Binding cellBinding = new Binding()
                                                                     {
-                                                                        Source = router.MixMatrix[ecto3.InIndex, ecto3.OutIndex],
+                                                                        Source = router.MixMatrix[sourceButton.InIndex, sourceButton.OutIndex],
                                                                         Path = new PropertyPath("Value"),
                                                                         Mode = BindingMode.TwoWay,
                                                                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                     };
-                                                                    BindingOperations.SetBinding(ecto4, ToggleButton.IsCheckedProperty, b4);
+                                                                    BindingOperations.SetBinding(copyButton, ToggleButton.IsCheckedProperty, cellBinding);
 
-                                                                    ecto4.AddBindingProperties(EnumCtrlProperty.IsCheckedProperty, "Value");
+                                                                    copyButton.AddBindingProperties(EnumCtrlProperty.IsCheckedProperty, "Value");
 
                                                                     // On a MainMixer the button text also shows the
                                                                     // InputGain cell for the same input/output pair.
                                                                     if (router is MainMixer)
                                                                     {
-                                                                        Binding b5 = new Binding()
+                                                                        Binding gainBinding = new Binding()
                                                                         {
-                                                                            Source = (router as MainMixer).InputGain[ecto3.InIndex, ecto3.OutIndex],
+                                                                            Source = (router as MainMixer).InputGain[sourceButton.InIndex, sourceButton.OutIndex],
                                                                             Path = new PropertyPath("Value"),
                                                                             Mode = BindingMode.TwoWay,
                                                                             UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                         };
-                                                                        BindingOperations.SetBinding(ecto4, CornerToogleButton.TextProperty, b5);
+                                                                        BindingOperations.SetBinding(copyButton, CornerToogleButton.TextProperty, gainBinding);
 
-                                                                        ecto4.AddBindingProperties(EnumCtrlProperty.TextProperty, "Value");
+                                                                        copyButton.AddBindingProperties(EnumCtrlProperty.TextProperty, "Value");
                                                                     }
                                                                 }
                                                                 break;
                                                             }
                                                         case Enum_UsType.MixerMuteButton:
                                                             {
-                                                                EditCornerToggleButton ecto3 = old_ctrlContainer.Content as EditCornerToggleButton;
-                                                                EditCornerToggleButton ecto4 = newContent as EditCornerToggleButton;
-                                                                ecto4.DataContext = ecto3.DataContext;
+                                                                EditCornerToggleButton sourceButton = old_ctrlContainer.Content as EditCornerToggleButton;
+                                                                EditCornerToggleButton copyButton = newContent as EditCornerToggleButton;
+                                                                copyButton.DataContext = sourceButton.DataContext;
                                                                 // Mute buttons bind directly to their
                                                                 // NotifyValue<bool> DataContext rather than to a
                                                                 // matrix cell.
-                                                                var _bool = ecto3.DataContext as NotifyValue<bool>;
+                                                                var _bool = sourceButton.DataContext as NotifyValue<bool>;
                                                                 if (_bool != null)
                                                                 {
-                                                                    ecto4.InIndex = ecto3.InIndex;
-                                                                    ecto4.OutIndex = ecto3.OutIndex;
-                                                                    Binding b4 = new Binding()
+                                                                    copyButton.InIndex = sourceButton.InIndex;
+                                                                    copyButton.OutIndex = sourceButton.OutIndex;
+                                                                    Binding muteBinding = new Binding()
                                                                     {
                                                                         Source = _bool,
                                                                         Path = new PropertyPath("Value"),
                                                                         Mode = BindingMode.TwoWay,
                                                                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                     };
-                                                                    BindingOperations.SetBinding(ecto4, ToggleButton.IsCheckedProperty, b4);
-                                                                    ecto4.AddBindingProperties(EnumCtrlProperty.IsCheckedProperty, "Value");
+                                                                    BindingOperations.SetBinding(copyButton, ToggleButton.IsCheckedProperty, muteBinding);
+                                                                    copyButton.AddBindingProperties(EnumCtrlProperty.IsCheckedProperty, "Value");
                                                                 }
 
                                                                 break;
@@ -407,39 +407,39 @@ namespace UserEdit
                                                                 // A slider carries three bindings: value, upper
                                                                 // limit and lower limit. All three are read from the
                                                                 // source before the copy is wired.
-                                                                BindingExpression bindingexpression_1 = sliderExt.GetBindingExpression(SliderExt.RealValueProperty);
-                                                                BindingExpression bindingexpression_2 = sliderExt.GetBindingExpression(SliderExt.MaxValueLimitProperty);
-                                                                BindingExpression bindingexpression_3 = sliderExt.GetBindingExpression(SliderExt.MinValueLimitProperty);
+                                                                BindingExpression sourceBinding = sliderExt.GetBindingExpression(SliderExt.RealValueProperty);
+                                                                BindingExpression maxLimitBinding = sliderExt.GetBindingExpression(SliderExt.MaxValueLimitProperty);
+                                                                BindingExpression minLimitBinding = sliderExt.GetBindingExpression(SliderExt.MinValueLimitProperty);
                                                                 SliderExt sliderExt1 = newContent as SliderExt;
                                                                 sliderExt1.IsThumbAutoSize = true;
                                                                 sliderExt1.DataContext = sliderExt.DataContext;
                                                                 Binding binding2 = new Binding()
                                                                 {
                                                                     Source = sliderExt.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(sliderExt1, SliderExt.RealValueProperty, binding2);
-                                                                sliderExt1.AddBindingProperties(EnumCtrlProperty.ValueProperty, bindingexpression_1.ParentBinding.Path.Path);
+                                                                sliderExt1.AddBindingProperties(EnumCtrlProperty.ValueProperty, sourceBinding.ParentBinding.Path.Path);
                                                                 Binding binding3 = new Binding()
                                                                 {
                                                                     Source = sliderExt.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_2.ParentBinding.Path.Path),
+                                                                    Path = new PropertyPath(maxLimitBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(sliderExt1, SliderExt.MaxValueLimitProperty, binding3);
-                                                                sliderExt1.AddBindingProperties(EnumCtrlProperty.MaxValueProperty, bindingexpression_2.ParentBinding.Path.Path);
+                                                                sliderExt1.AddBindingProperties(EnumCtrlProperty.MaxValueProperty, maxLimitBinding.ParentBinding.Path.Path);
                                                                 Binding binding4 = new Binding()
                                                                 {
                                                                     Source = sliderExt.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_3.ParentBinding.Path.Path),
+                                                                    Path = new PropertyPath(minLimitBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(sliderExt1, SliderExt.MinValueLimitProperty, binding4);
-                                                                sliderExt1.AddBindingProperties(EnumCtrlProperty.MinValueProperty, bindingexpression_3.ParentBinding.Path.Path);
+                                                                sliderExt1.AddBindingProperties(EnumCtrlProperty.MinValueProperty, minLimitBinding.ParentBinding.Path.Path);
 
                                                                 break;
                                                             }
@@ -453,61 +453,61 @@ namespace UserEdit
                                                                 {
                                                                     userControl = old_ctrlContainer.Content as quadaNix.GFigure.Controls.Meter;
                                                                 }
-                                                                BindingExpression bindingexpression_1 = userControl.GetBindingExpression(quadaNix.UI.UserControls.Meter.ValueProperty);
-                                                                if (bindingexpression_1 == null)
+                                                                BindingExpression sourceBinding = userControl.GetBindingExpression(quadaNix.UI.UserControls.Meter.ValueProperty);
+                                                                if (sourceBinding == null)
                                                                 {
-                                                                    bindingexpression_1 = userControl.GetBindingExpression(quadaNix.GFigure.Controls.Meter.ValueProperty);
+                                                                    sourceBinding = userControl.GetBindingExpression(quadaNix.GFigure.Controls.Meter.ValueProperty);
                                                                 }
                                                                 (newContent as UserControl).DataContext = userControl.DataContext;
                                                                 Binding binding2 = new Binding()
                                                                 {
                                                                     Source = (old_ctrlContainer.Content as Control).DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(newContent, quadaNix.GFigure.Controls.Meter.ValueProperty, binding2);
-                                                                (newContent as IBindingProperty).AddBindingProperties(EnumCtrlProperty.ValueProperty, bindingexpression_1.ParentBinding.Path.Path);
+                                                                (newContent as IBindingProperty).AddBindingProperties(EnumCtrlProperty.ValueProperty, sourceBinding.ParentBinding.Path.Path);
                                                                 break;
                                                             }
                                                         case Enum_UsType.LED:
                                                             {
-                                                                ValueLED vl2 = old_ctrlContainer.Content as ValueLED;
-                                                                BindingExpression bindingexpression_1 = vl2.GetBindingExpression(ValueLED.ValueProperty);
-                                                                (newContent as Control).DataContext = vl2.DataContext;
+                                                                ValueLED sourceLed = old_ctrlContainer.Content as ValueLED;
+                                                                BindingExpression sourceBinding = sourceLed.GetBindingExpression(ValueLED.ValueProperty);
+                                                                (newContent as Control).DataContext = sourceLed.DataContext;
                                                                 Binding binding2 = new Binding()
                                                                 {
-                                                                    Source = vl2.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Source = sourceLed.DataContext,
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(newContent, ValueLED.ValueProperty, binding2);
-                                                                (newContent as IBindingProperty).AddBindingProperties(EnumCtrlProperty.ValueProperty, bindingexpression_1.ParentBinding.Path.Path);
+                                                                (newContent as IBindingProperty).AddBindingProperties(EnumCtrlProperty.ValueProperty, sourceBinding.ParentBinding.Path.Path);
                                                                 break;
                                                             }
                                                         case Enum_UsType.StepButton:
                                                             {
-                                                                StepButton sb2 = old_ctrlContainer.Content as StepButton;
-                                                                BindingExpression bindingexpression_1 = sb2.GetBindingExpression(StepButton.ValueProperty);
+                                                                StepButton sourceStepButton = old_ctrlContainer.Content as StepButton;
+                                                                BindingExpression sourceBinding = sourceStepButton.GetBindingExpression(StepButton.ValueProperty);
                                                                 StepButton stepButton1 = newContent as StepButton;
-                                                                stepButton1.DataContext = sb2.DataContext;
+                                                                stepButton1.DataContext = sourceStepButton.DataContext;
                                                                 Binding binding2 = new Binding()
                                                                 {
-                                                                    Source = sb2.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Source = sourceStepButton.DataContext,
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(stepButton1, StepButton.ValueProperty, binding2);
-                                                                stepButton1.AddBindingProperties(EnumCtrlProperty.ValueProperty, bindingexpression_1.ParentBinding.Path.Path);
+                                                                stepButton1.AddBindingProperties(EnumCtrlProperty.ValueProperty, sourceBinding.ParentBinding.Path.Path);
                                                                 break;
                                                             }
                                                         case Enum_UsType.TextBox:
                                                             {
-                                                                TextBoxExt te1 = old_ctrlContainer.Content as TextBoxExt;
-                                                                (newContent as Control).DataContext = te1.DataContext;
-                                                                BindingExpression bindingexpression_1 = te1.GetBindingExpression(TextBoxExt.DisTextProperty);
+                                                                TextBoxExt sourceTextBox = old_ctrlContainer.Content as TextBoxExt;
+                                                                (newContent as Control).DataContext = sourceTextBox.DataContext;
+                                                                BindingExpression sourceBinding = sourceTextBox.GetBindingExpression(TextBoxExt.DisTextProperty);
                                                                 // StringFormat is carried over so the copy formats
                                                                 // the value like the source. It is recorded as
                                                                 // "path,format". Example: path "Gain" with format
@@ -515,33 +515,33 @@ namespace UserEdit
                                                                 // a trailing comma.
                                                                 Binding binding2 = new Binding()
                                                                 {
-                                                                    Source = te1.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Source = sourceTextBox.DataContext,
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.TwoWay,
-                                                                    StringFormat = bindingexpression_1.ParentBinding.StringFormat,
+                                                                    StringFormat = sourceBinding.ParentBinding.StringFormat,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding((newContent as TextBoxExt), TextBoxExt.DisTextProperty, binding2);
-                                                                (newContent as IBindingProperty).AddBindingProperties(EnumCtrlProperty.TextProperty, bindingexpression_1.ParentBinding.Path.Path + "," + bindingexpression_1.ParentBinding.StringFormat);
+                                                                (newContent as IBindingProperty).AddBindingProperties(EnumCtrlProperty.TextProperty, sourceBinding.ParentBinding.Path.Path + "," + sourceBinding.ParentBinding.StringFormat);
                                                                 break;
                                                             }
                                                         case Enum_UsType.LevelLabel:
                                                             {
-                                                                quadaNix.GFigure.Controls.LevelLabel ll1 = old_ctrlContainer.Content as quadaNix.GFigure.Controls.LevelLabel;
-                                                                (newContent as Control).DataContext = ll1.DataContext;
-                                                                var bindingexpression_1 = ll1.GetBindingExpression(quadaNix.GFigure.Controls.LevelLabel.TextProperty);
+                                                                quadaNix.GFigure.Controls.LevelLabel sourceLevelLabel = old_ctrlContainer.Content as quadaNix.GFigure.Controls.LevelLabel;
+                                                                (newContent as Control).DataContext = sourceLevelLabel.DataContext;
+                                                                var sourceBinding = sourceLevelLabel.GetBindingExpression(quadaNix.GFigure.Controls.LevelLabel.TextProperty);
                                                                 // One-way: the label only displays the value and
                                                                 // never writes it back.
                                                                 Binding b = new Binding()
                                                                 {
-                                                                    Source = ll1.DataContext,
-                                                                    Path = new PropertyPath(bindingexpression_1.ParentBinding.Path.Path),
+                                                                    Source = sourceLevelLabel.DataContext,
+                                                                    Path = new PropertyPath(sourceBinding.ParentBinding.Path.Path),
                                                                     Mode = BindingMode.OneWay,
-                                                                    StringFormat = bindingexpression_1.ParentBinding.StringFormat,
+                                                                    StringFormat = sourceBinding.ParentBinding.StringFormat,
                                                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                 };
                                                                 BindingOperations.SetBinding(newContent as quadaNix.GFigure.Controls.LevelLabel, quadaNix.GFigure.Controls.LevelLabel.TextProperty, b);
-                                                                (newContent as quadaNix.GFigure.Controls.IBindingProperty).AddBindingProperties(EnumCtrlProperty.TextProperty, bindingexpression_1.ParentBinding.Path.Path + "," + bindingexpression_1.ParentBinding.StringFormat);
+                                                                (newContent as quadaNix.GFigure.Controls.IBindingProperty).AddBindingProperties(EnumCtrlProperty.TextProperty, sourceBinding.ParentBinding.Path.Path + "," + sourceBinding.ParentBinding.StringFormat);
                                                                 break;
                                                             }
                                                         // Labels get no binding. They keep the module id and
@@ -582,7 +582,7 @@ namespace UserEdit
                                                     var info = ctrlContainer.GetType().GetProperty("Alias");
                                                     // Applies the alias chosen above, or null when the
                                                     // source had none.
-                                                    if (info != null && flag.CanWrite)
+                                                    if (info != null && aliasProperty.CanWrite)
                                                     {
                                                         info.SetValue(ctrlContainer, newAlias);
                                                     }
@@ -659,8 +659,8 @@ namespace UserEdit
                     // the guide lines and the snap state for the next drag.
                     align = new Point[2][];
                     Drawing.InvalidRender(null);
-                    XG = false;
-                    YG = false;
+                    xSnapped = false;
+                    ySnapped = false;
                 }
             }
         }
@@ -670,9 +670,9 @@ namespace UserEdit
         /// the button's ModuelID on the same drawing to the StartIndex..EndIndex range. Nothing
         /// happens if the container is not hosted directly in a DrawingControl.
         /// </summary>
-        private void Page_Click(object a, RoutedEventArgs b)
+        private void Page_Click(object sender, RoutedEventArgs e)
         {
-            RoutePageButton btn = (a as RoutePageButton);
+            RoutePageButton btn = (sender as RoutePageButton);
             var ucc = btn.Parent as UsCtrlContainer;
             var drawingControl = ucc.Parent as DrawingControl;
             // MainMixer is tested first. It alone gets crosspoints with gain text, mutes and
@@ -1057,16 +1057,16 @@ namespace UserEdit
                     // the full 6 px is applied.
                     if (Math.Abs(point.X) > 5)
                     {
-                        XG = false;
+                        xSnapped = false;
                     }
                     if (Math.Abs(point.Y) > 5)
                     {
-                        YG = false;
+                        ySnapped = false;
                     }
                     // Looks for alignment guides from the previews' current positions and fills
                     // align with the lines to draw. A zero on an axis means no guide there.
                     Point align_point = Utilities.CheckAlignLine(markers, Drawing, ref align);
-                    if (XG)
+                    if (xSnapped)
                     {
                         point.X = 0;
                     }
@@ -1077,10 +1077,10 @@ namespace UserEdit
                         if (align_point.X != 0)
                         {
                             point = new Point(align_point.X, point.Y);
-                            XG = true;
+                            xSnapped = true;
                         }
                     }
-                    if (YG)
+                    if (ySnapped)
                     {
                         point.Y = 0;
                     }
@@ -1089,7 +1089,7 @@ namespace UserEdit
                         if (align_point.Y != 0)
                         {
                             point = new Point(point.X, align_point.Y);
-                            YG = true;
+                            ySnapped = true;
                         }
                     }
                     // Every preview moves by the same amount, so the group keeps its layout.
@@ -1143,8 +1143,8 @@ namespace UserEdit
                 // behavior.
                 CommonData.SetUserEditDefaultBehavior(this.Drawing);
                 align = new Point[2][];
-                XG = false;
-                YG = false;
+                xSnapped = false;
+                ySnapped = false;
             }
         }
     }
