@@ -91,11 +91,6 @@ namespace quadaNix.GFigure.Controls
         }
 
         /// <summary>
-        /// Binds the button to its crosspoint or mute in the module's model. A mixer crosspoint
-        /// keeps the mixer as its data context (a copy finds its cell by the indexes); any other
-        /// button has its cell as data context, bound by "Value".
-        /// </summary>
-        /// <summary>
         /// A XAML copy (a paste) leaves the data context out; the paste gives the copy the source's.
         /// </summary>
         protected override bool ShouldSerializeProperty(DependencyProperty dp)
@@ -103,6 +98,11 @@ namespace quadaNix.GFigure.Controls
             return dp != DataContextProperty && base.ShouldSerializeProperty(dp);
         }
 
+        /// <summary>
+        /// Binds the button to its crosspoint or mute in the module's model. A mixer crosspoint
+        /// keeps the mixer as its data context (a copy finds its cell by the indexes); any other
+        /// button has its cell as data context, bound by "Value".
+        /// </summary>
         public void BindData(BaseParam param)
         {
             IRouter router = param as IRouter;

@@ -126,13 +126,13 @@ namespace quadaNix.GFigure
         /// Makes the page's Drawing if it has none. An editable drawing (true) takes the default
         /// behaviour, so the page can be edited with the mouse.
         /// </summary>
-        public void InitDrawing(bool value)
+        public void InitDrawing(bool editable)
         {
             if (Drawing == null)
             {
                 Drawing = new Drawing(this);
             }
-            if (value && Drawing.Behavior == null)
+            if (editable && Drawing.Behavior == null)
             {
                 Drawing.Behavior = Behavior.Default;
             }
@@ -156,15 +156,15 @@ namespace quadaNix.GFigure
 
         /// <summary>
         /// Puts a module control on the page as an undoable action: it keeps the menu it was made
-        /// from, takes a non-empty text as its title and joins the page's drawing.
+        /// from, takes a non-empty title and joins the page's drawing.
         /// </summary>
-        public void AutoCreateModuleControl(ModuleControlBase module, ComponentMenu menu, string text)
+        public void AutoCreateModuleControl(ModuleControlBase module, ComponentMenu menu, string title)
         {
             InitDrawing(true);
             module.MComponentMenu = menu;
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(title))
             {
-                module.Title = text;
+                module.Title = title;
             }
             module.InitData(Drawing);
             Actions.Add(Drawing, module);

@@ -61,7 +61,7 @@ namespace quadaNix.GFigure.UsControl
                 return;
             }
             double scale = ActualWidth / length;
-            double dip = VisualTreeHelper.GetDpi(this).PixelsPerDip;
+            double pixelsPerDip = VisualTreeHelper.GetDpi(this).PixelsPerDip;
             for (int unit = 0; unit <= length; unit += 10)
             {
                 double x = unit * scale;
@@ -70,7 +70,7 @@ namespace quadaNix.GFigure.UsControl
                 if (unit % 100 == 0)
                 {
                     FormattedText text = new FormattedText(unit.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture,
-                        FlowDirection.LeftToRight, new Typeface("Segoe UI"), 9, Brushes.DimGray, dip);
+                        FlowDirection.LeftToRight, new Typeface("Segoe UI"), 9, Brushes.DimGray, pixelsPerDip);
                     drawingContext.DrawText(text, new Point(x + 2, 0));
                 }
             }
