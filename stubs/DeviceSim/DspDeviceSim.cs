@@ -379,7 +379,7 @@ namespace DeviceSim
 
         private void SendStatus(IPEndPoint to)
         {
-            object status = V1 ? (object)StatusV1() : Status();
+            object status = V1 ? StatusV1() : Status();
             byte[] body = DataPack.ToBytes(status);
             byte[] data = new byte[body.Length + 1];
             data[0] = (byte)(V1 ? 1 : 2);

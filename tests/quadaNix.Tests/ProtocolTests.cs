@@ -165,7 +165,7 @@ namespace quadaNix.Tests
             sInfo_status status = Status(statuses);
             Assert.Equal(new[] { 16, 12, 0 }, new[] { status.nrxchannels, status.ntxchannels, status.current_scene });
             Assert.Equal("In 1", DataConvert.BytesToUTF8(status.input_channel_status[0].name));
-            Assert.Equal(1200, status.output_channel_status[5].maxgain);
+            Assert.Equal(DspDeviceSim.CEILING, status.output_channel_status[5].maxgain);
             Assert.Equal("Preset15", Lib.GetStringFromBytes(status.sName[15].name));
             Assert.Equal(3u, status.input_group[0]);
             Assert.True(MyConvert.UintGetBitValue(status.mixer_mask[17].input_mask[1], 1));
@@ -198,7 +198,7 @@ namespace quadaNix.Tests
             var msg = new MsgData { messageType = MsgType.MSG_SET_DEVPARAM_RES, data = Param(DspDeviceSim.OUTPUTSOURCE, 3, 2, 0, 0, 0, 0, 0, 0, 0) };
             CmdManager.SendDataToDevice(Local, msg.ToGetNameCmdBytes());
             var answer = (byte[])Next(reports).obj;
-            Assert.Equal(new[] { 295, 3, 2 }, new[] { DataConvert.BytesToInt(answer, 0, 2), DataConvert.BytesToInt(answer, 2, 2), DataConvert.BytesToInt(answer, 4, 2) });
+            Assert.Equal(new[] { DspDeviceSim.OUTPUTSOURCE, 3, 2 }, new[] { DataConvert.BytesToInt(answer, 0, 2), DataConvert.BytesToInt(answer, 2, 2), DataConvert.BytesToInt(answer, 4, 2) });
             Assert.Equal("Out 3", Encoding.UTF8.GetString(answer, 6, answer.Length - 6).TrimEnd('\0'));
         }
 
@@ -251,7 +251,7 @@ namespace quadaNix.Tests
                 }
             }
             Assert.Equal(9, count);
-            Assert.Equal((16 + 64 * 64 + 12) * 2, total);
+            Assert.Equal((16 + DspDeviceSim.CHANNELS * DspDeviceSim.CHANNELS + 12) * 2, total);
             short Level(int offset) => (short)DataConvert.BytesToInt(buffer, offset, 2);
             Assert.Equal(DspDeviceSim.FLOOR, Level(0));
             Assert.True(Level(2) > DspDeviceSim.FLOOR);
@@ -328,8 +328,8 @@ namespace quadaNix.Tests
             var received = new ManualResetEvent(false);
             mobile.ProjectReceived += (s, e) => received.Set();
             CmdManager.SearchNetMobleDevices();
-            NetEventArgs found = Next(this.found);
-            var device = new UpgrageDevice((mobile_devInfo)found.obj) { MsgPort = found.port };
+            NetEventArgs answer = Next(found);
+            var device = new UpgrageDevice((mobile_devInfo)answer.obj) { MsgPort = answer.port };
             Assert.Equal(new object[] { "Tablet", Enum_DeviceIdom.Tablet, 1920, 1.5f }, new object[] { device.Name, device.DeviceType, device.Width, device.Density });
             string project = "{\"Root\":[" + string.Join(",", Enumerable.Range(0, 3000).Select(i => "{\"Title\":\"页面" + i + "\"}")) + "]}";
             byte[] data = Encoding.UTF8.GetBytes(ZipHelper.CompressUtf8(project));
