@@ -103,14 +103,14 @@ namespace quadaNix.UI
 
                     // Slots A to H get tag IDs 0 to 7; the removal handler matches these against
                     // DSPCard.Index.
-                    createCardUI(iDevice.Card_A, (int)0, CommonLanguageLib.GetLang(4166));
-                    createCardUI(iDevice.Card_B, (int)1, CommonLanguageLib.GetLang(4172));
-                    createCardUI(iDevice.Card_C, (int)2, CommonLanguageLib.GetLang(4178));
-                    createCardUI(iDevice.Card_D, (int)3, CommonLanguageLib.GetLang(4184));
-                    createCardUI(iDevice.Card_E, (int)4, CommonLanguageLib.GetLang(4190));
-                    createCardUI(iDevice.Card_F, (int)5, CommonLanguageLib.GetLang(4196));
-                    createCardUI(iDevice.Card_G, (int)6, CommonLanguageLib.GetLang(4202));
-                    createCardUI(iDevice.Card_H, (int)7, CommonLanguageLib.GetLang(4208));
+                    createCardUI(iDevice.Card_A, 0, CommonLanguageLib.GetLang(4166));
+                    createCardUI(iDevice.Card_B, 1, CommonLanguageLib.GetLang(4172));
+                    createCardUI(iDevice.Card_C, 2, CommonLanguageLib.GetLang(4178));
+                    createCardUI(iDevice.Card_D, 3, CommonLanguageLib.GetLang(4184));
+                    createCardUI(iDevice.Card_E, 4, CommonLanguageLib.GetLang(4190));
+                    createCardUI(iDevice.Card_F, 5, CommonLanguageLib.GetLang(4196));
+                    createCardUI(iDevice.Card_G, 6, CommonLanguageLib.GetLang(4202));
+                    createCardUI(iDevice.Card_H, 7, CommonLanguageLib.GetLang(4208));
 
                     #region 创建Dante Input
                     if (this.ComponentMenuData.DanteInNum > 0)
